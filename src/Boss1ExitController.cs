@@ -1,0 +1,25 @@
+using CalviVex.UI;
+using UnityEngine;
+
+/// <summary>
+/// Goes back to level 1 music on leaving the boss area, unless it is already playing.
+/// </summary>
+public class Boss1ExitController : MonoBehaviour
+{
+
+    private GameSystemManager GSM;
+
+    void Awake()
+    {
+        GSM = FindObjectOfType<GameSystemManager>();
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        // Comparing names stops the track restarting each time the trigger is entered.
+        if (other.tag == "Player" && GSM.soundManager.currentMusicTrack.name != GSM.soundManager.soundEffectsEnumString[SoundEffect.Level1Music])
+        {
+            GSM.soundManager.PlayMusicTrack(SoundEffect.Level1Music);
+        }
+    }
+}

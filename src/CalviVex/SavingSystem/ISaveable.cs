@@ -1,0 +1,10 @@
+namespace CalviVex.SavingSystem
+{
+    public interface ISaveable
+    {
+
+        object CaptureState();
+
+        void RestoreState(object state);
+    }
+}

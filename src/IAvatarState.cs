@@ -1,0 +1,7 @@
+public interface IAvatarState 
+{
+    void SetMaleAvatar();
+
+    void SetFemaleAvatar();
+
+}

@@ -1,0 +1,4 @@
+public interface IFood
+{
+    int Consume(int points);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IInitializable
+{
+    void Initialize(GameObject character);
+}

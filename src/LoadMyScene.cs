@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class LoadMyScene : MonoBehaviour
+{
+    public void SceneAfterAnimation()
+    { 
+        // Loads by scene path, so the scene must be in the build settings under this name.
+        SceneManager.LoadScene("Team/level_1_ROUGH");
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public struct NodeListClass
+{
+    public GameObject Node;
+    public float Speed;
+}
