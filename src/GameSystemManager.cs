@@ -159,6 +159,7 @@ public class GameSystemManager : MonoBehaviour, ISaveable
         {
             return new Dictionary<string, Object>
             {
+                ["scene"] = UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex,
                 ["gameStats"] = gameStats,
                 ["masterVolume"] = settings.masterVolume,
                 ["musicVolume"] = settings.musicVolume,
@@ -173,6 +174,7 @@ public class GameSystemManager : MonoBehaviour, ISaveable
             // RestoreState deserializes a second time.
             return JsonConvert.SerializeObject(new Dictionary<string, Object>
             {
+                ["scene"] = UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex,
                 ["gameStats"] = JsonConvert.SerializeObject(gameStats),
                 ["masterVolume"] = JsonConvert.SerializeObject(settings.masterVolume),
                 ["musicVolume"] = JsonConvert.SerializeObject(settings.musicVolume),

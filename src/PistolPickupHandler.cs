@@ -8,7 +8,7 @@ public class PistolPickupHandler : MonoBehaviour
     /// <summary>
     /// This reference is never read in this class.
     /// </summary>
-    [SerializeField] public CharacterMovement player;
+    [SerializeField] public BirdsEyePlayerController player;
 
     private void OnTriggerEnter(Collider other) {
         if(other.tag == "Player")

@@ -3,7 +3,7 @@ using UnityEngine;
 public class RiflePickupHandler : MonoBehaviour
 {
     [SerializeField]
-    public CharacterMovement player;
+    public BirdsEyePlayerController player;
 
     void OnTriggerEnter(Collider other)
     {

@@ -3,7 +3,7 @@ using UnityEngine;
 public class ShotgunPickupHandler : MonoBehaviour
 {
     [SerializeField]
-    public CharacterMovement player;
+    public BirdsEyePlayerController player;
 
     void OnTriggerEnter(Collider other)
     {

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
+using CalviVex.Models;
+using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Persistent singleton that owns one AudioSource per sound asset and scales each by its category
@@ -260,15 +262,15 @@ private void CaptureVolumeSettings()
     }
 
     public void PlaySoundEffect(SoundEffect soundEffect){
-        if(soundEffect != SoundEffect.NONE){
-            // A value missing from the table throws KeyNotFoundException; NONE is skipped first.
+        if(soundEffect != SoundEffect.None){
+            // A value missing from the table throws KeyNotFoundException; None is skipped first.
             Play(soundEffectsEnumString[soundEffect]);
         }   
     }
 
     public void StopSoundEffect(SoundEffect soundEffect)
     {
-         if (soundEffect != SoundEffect.NONE)
+         if (soundEffect != SoundEffect.None)
         {
             string index = soundEffectsEnumString[soundEffect];
             SoundAssets s = Array.Find(sounds, sounds => sounds.name == index);
@@ -350,7 +352,7 @@ private void CaptureVolumeSettings()
 
     
     public void PlayCommentary(SoundEffect soundEffect){
-        if(soundEffect == SoundEffect.NONE){
+        if(soundEffect == SoundEffect.None){
             return;
         }
         
@@ -467,3 +469,112 @@ private void CaptureVolumeSettings()
 
     }
 }
+
+public enum SoundEffect
+{
+    None,
+    BoxHit,
+    BoxBreak,
+
+    PlayerGetHit,
+    PlayerDie,
+    PlayerPunch,
+    PlayerFirePistol,
+    PlayerNoiseMaker,
+    PlayerFireRifle,
+    PlayerFireShotgun,
+    PlayerFireSerumGun,
+    PlayerFootsteps,
+    
+    BigSwoosh,
+
+    ZombieGetHit,
+    ZombieDie,
+    ZombiePunch,
+    ZombieEating,
+    ZombieAttack,
+    ZombiePunched,
+    ZombieBullet,
+    ZombieNoiseMaker,
+    ZombieSwipe,
+    ZombieBigDie,
+
+    HumanNPCGetHit,
+    HumanNPCDie,
+    HumanTurnToZombie,
+
+    Thrower,
+    TrashCan,
+
+    PickupPistol,
+    PickupRifle,
+    PickupNoiseMaker,
+    PickupShotgun,
+    PickupSerumGun,
+    PickupHealth,
+
+    BlastNoiseMaker,
+
+    TutorialVO_1,
+    TutorialVO_12,
+    TutorialVO_2,
+    TutorialVO_3,
+    TutorialVO_4,
+    TutorialVO_5,
+    TutorialVO_6,
+    TutorialVO_7,
+    TutorialVO_8,
+    TutorialVO_9,
+
+    TriggerStartHere,
+    TriggerPunch,
+    TriggerPistol,
+    TriggerHealthBullets,
+    TriggerBossWarning,
+    TriggerRifle,
+    TriggerFistFight,
+    TriggerToggleWeaponType,
+    TriggerEndHere,
+    
+    HelpScene,
+    ClockScene,
+    CheckpointScene,
+    EndScene,
+    LockAndLoad,
+    CratesExplainer,
+    FinalBossIntro,
+    
+    PoliticianVO,
+    SoldierVO,
+
+    Boss2kick,
+    Boss2punch,
+    Boss2jumpKick,
+
+    Boss3FireBreath,
+    Boss3kick,
+    Boss3slap1,
+    Boss3slap2,
+
+    BossFight1Music,
+    Level1Music,
+    OpeningMenuMusic,
+    Level1EndMusic,
+
+    BossFight2Music,
+    Level2Music,
+    Level2EndMusic,
+
+    GameOverPlayerDeath,
+
+    BossFight3Music,
+    Level3Music,
+    Level3EndMusic,
+
+    GameOverFriendlyDeath,
+};
+public enum SoundLevelTheme
+{    
+    Level1Theme
+    
+};

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using UnityEngine.AI;
-using CalviVex.DataManager;
 
 namespace CalviVex.EnemyBoss3AI
 {

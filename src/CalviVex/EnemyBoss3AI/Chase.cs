@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
-using CalviVex.DataManager;
 
 
 namespace CalviVex.EnemyBoss3AI

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.AI;
-using CalviVex.DataManager;
 using System.Collections.Generic;
 
 namespace CalviVex.EnemyBoss3AI

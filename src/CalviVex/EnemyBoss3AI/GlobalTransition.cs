@@ -1,4 +1,3 @@
-using CalviVex.GameAI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using CalviVex.EnemyManager;
 using UnityEngine;
 
 namespace CalviVex.EnemyBoss3AI

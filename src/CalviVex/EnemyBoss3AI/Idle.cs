@@ -1,6 +1,4 @@
 using UnityEngine;
-using CalviVex.DataManager;
-using CalviVex.EnemyManager;
 
 namespace CalviVex.EnemyBoss3AI
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CalviVex.DataManager;
 using UnityEngine;
 using UnityEngine.AI;
 

@@ -1,4 +1,3 @@
-using CalviVex.GameAI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using CalviVex.GameAI;
 
 namespace CalviVex.EnemyBossAI
 {

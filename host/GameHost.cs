@@ -1,0 +1,34 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>What the Unity player does at start: apply the project settings, register the build's
+    /// scenes, create the persistent GameSystemManager and load the first scene.</summary>
+    public static class GameHost
+    {
+        public const float FrameTime = 1f / 60;
+
+        public static void Boot()
+        {
+            Engine.Reset();
+            ProjectSettings.Apply();
+            Prefabs.Clear();
+            Scenes.Register();
+            Object.Instantiate(Prefabs.GameSystemManager);
+            SceneManager.LoadScene(0);
+            Engine.Step(FrameTime);
+        }
+
+        /// <summary>A line saying what the screen shows: the scene, the open panels and the music.</summary>
+        public static string Describe()
+        {
+            var gsm = GameSystemManager.Instance;
+            if (gsm == null) return "Scene: " + SceneManager.GetActiveScene().name;
+            var panels = gsm.UI.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name != "Crosshair").Select(t => t.name);
+            var music = gsm.soundManager.currentMusicTrack;
+            return $"Scene: {SceneManager.GetActiveScene().name} | Screen: {string.Join(", ", panels)} | Music: {(music.source != null && music.source.isPlaying ? music.name : "none")}";
+        }
+    }
+}

@@ -1,4 +1,0 @@
-public interface IFood
-{
-    int Consume(int points);
-}

@@ -1,8 +1,0 @@
-using UnityEngine;
-
-public interface IHealth
-{
-    bool IsDead();
-
-    void DeliverPayload(Attacker attacker, LayerMask recipientLayer);
-}

@@ -1,0 +1,81 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using CalviVex.UI;
+using Host;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Drives the game the way a player does: the host's scenes, frames, buttons and keys.</summary>
+static class Play
+{
+    public static GameSystemManager GSM => GameSystemManager.Instance;
+    public static UIController UI => GSM.UI;
+
+    /// <summary>Starts the player afresh, with saves in a new folder.</summary>
+    public static void Start()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Directory.CreateTempSubdirectory("zombie-game-").FullName);
+        GameHost.Boot();
+    }
+
+    /// <summary>Starts a new game from the start menu in demo mode: introduction, then level 1.</summary>
+    public static void NewGame()
+    {
+        Start();
+        Frames();
+        Click(UI.startMenu, "Demo");
+        Seconds(12);
+    }
+
+    public static Transform Player => GSM.playerState.playerTransform;
+
+    /// <summary>Points the mouse at a place on the ground.</summary>
+    public static void Aim(Vector3 target)
+    {
+        Mouse.current.position.Set(Camera.main.WorldToScreenPoint(target));
+        Frames(2);
+    }
+
+    public static void Frames(int count = 1)
+    {
+        for (int i = 0; i < count; i++) Engine.Step(GameHost.FrameTime);
+    }
+
+    public static void Seconds(float seconds) => Frames((int)Math.Ceiling(seconds / GameHost.FrameTime));
+
+    /// <summary>Steps frames in real time, for the scripts that time themselves by the clock.</summary>
+    public static void RealSeconds(float seconds)
+    {
+        var clock = Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds) { Frames(); Thread.Sleep(5); }
+    }
+
+    /// <summary>Steps frames until the condition holds, giving database replies time to arrive.</summary>
+    public static void Until(Func<bool> condition, float seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) throw new TimeoutException("The game never reached the expected state");
+            Frames();
+            Thread.Sleep(1);
+        }
+    }
+
+    public static void Click(GameObject panel, string button) => panel.transform.Find(button).GetComponent<Button>().Click();
+
+    public static void Tap(Key key)
+    {
+        Keyboard.current[key].Press();
+        Frames();
+        Keyboard.current[key].Release();
+        Frames();
+    }
+
+    public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
+}
