@@ -44,6 +44,7 @@ static class Play
     public static void Frames(int count = 1)
     {
         for (int i = 0; i < count; i++) Engine.Step(GameHost.FrameTime);
+        if (Engine.exceptions.Count > 0) throw new Exception("A script threw", Engine.exceptions[0]);
     }
 
     public static void Seconds(float seconds) => Frames((int)Math.Ceiling(seconds / GameHost.FrameTime));

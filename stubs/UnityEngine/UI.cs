@@ -165,7 +165,8 @@ namespace TMPro
 
     public class TMP_InputField : Selectable
     {
-        public string text = "";
+        string value = "";
+        public string text { get => value; set => this.value = value ?? ""; }
         public TMP_InputValidator inputValidator;
         public int caretPosition;
 

@@ -90,7 +90,7 @@ namespace CalviVex.UI
                     currentField = field.register;
                     register.Select();
                     break;
-                case field.login:
+                case field.register:
                     currentField = field.login;
                     login.Select();
                     break;
