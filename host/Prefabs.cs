@@ -38,7 +38,7 @@ namespace Host
             go.layer = LayerMask.NameToLayer(layer);
             go.Add<SphereCollider>(c => { c.radius = 1f; c.center = new Vector3(0, 1, 0.8f); c.isTrigger = true; });
             go.Body(true);
-            go.Add<Attacker>(a => { a.damagePoints = damage; a.knockbackForce = 1; a.selfDestructDelay = 0.1f; });
+            go.Add<Attacker>(a => { a.damagePoints = damage; a.selfDestructDelay = 0.1f; });
         }).GetComponent<Attacker>();
 
         public static Attacker NoiseMaker => Get("NoiseMaker", go =>

@@ -57,12 +57,13 @@ namespace Host
             for (int i = 0; i < 3; i++)
             {
                 var room = New("Room" + (i + 1), rooms, o + new Vector3(20 * i, 0, 0), layer: "Room");
-                room.Box(new Vector3(20, 4, 20), trigger: true, center: new Vector3(0, 2, 0));
+                room.Box(new Vector3(20, 4, 30), trigger: true, center: new Vector3(0, 2, 0));
                 room.Add<MeshRenderer>();
                 room.Add<Room>();
             }
-            New("Ground", at: o + new Vector3(20, -0.5f, 0), layer: "Environment").Box(new Vector3(70, 1, 30)).gameObject
+            New("Ground", at: o + new Vector3(17.5f, -0.5f, 0), layer: "Environment").Box(new Vector3(65, 1, 30)).gameObject
                 .Add<OutOfBoundsTP>(t => t.returnPosition = o);
+            UnityEngine.AI.NavMesh.AddWalkableArea(new Bounds(o + new Vector3(20, 0, 0), new Vector3(60, 4, 30)));
 
             var player = Player(index, o);
             var queue = New("TutorialQueue");
@@ -149,16 +150,16 @@ namespace Host
             New("ProtectReward").Add<ProtectReward>(p => p.questZombie = questZombie);
             Place(Prefabs.Civilian, o + new Vector3(-6, 0, -6), name: "Civilian");
 
-            var boss = Place(Prefabs.Boss1, o + new Vector3(42, 0, 0), "L0-boss", "Boss");
-            var door = Trigger<Door>("Door", o + new Vector3(50, 0, 0));
+            var boss = Place(Prefabs.Boss1, o + new Vector3(38, 0, 0), "L0-boss", "Boss");
+            var door = Trigger<Door>("Door", o + new Vector3(45, 0, 0));
             New("Leaf", door).Add<Animator>();
-            var keycard = Pickup(Prefabs.Keycard, o + new Vector3(42, 0, 0), "Keycard");
+            var keycard = Pickup(Prefabs.Keycard, o + new Vector3(38, 0, 0), "Keycard");
             keycard.GetComponent<KeycardPickup>().door = door;
             keycard.SetActive(false);
             New("BossDeathScene").Add<BossDeathScene>(b => { b.bossRef = boss; b.keycard = keycard; });
             Trigger<Boss1ExitController>("Boss1Exit", o + new Vector3(26, 0, 0));
             Trigger<Boss1MusicController>("Boss1Music", o + new Vector3(34, 0, 0));
-            Trigger<Level1EndTrigger>("Level1End", o + new Vector3(53, 0, 0));
+            Trigger<Level1EndTrigger>("Level1End", o + new Vector3(48, 0, 0));
 
             Pickup(Prefabs.Weapon<PistolPickup>(12), o + new Vector3(3, 0, 3), "PistolPickup").Add<PistolPickupHandler>(h => h.player = birdsEye);
             Pickup(Prefabs.Weapon<RiflePickup>(60), o + new Vector3(12, 0, 6), "RiflePickup").Add<RiflePickupHandler>(h => h.player = birdsEye);
@@ -202,10 +203,10 @@ namespace Host
             People(1, o, new Vector3(-4, 0, 6), new Vector3(6, 0, -6));
             Place(Prefabs.Zombie(1), o + new Vector3(18, 0, 4), "L1-zombie1", "Zombie1");
             Place(Prefabs.RangedZombie, o + new Vector3(22, 0, -4), "L1-zombie3", "RangedZombie");
-            Place(Prefabs.Boss2, o + new Vector3(42, 0, 0), "L1-boss", "Boss");
+            Place(Prefabs.Boss2, o + new Vector3(38, 0, 0), "L1-boss", "Boss");
             Trigger<Boss2ExitController>("Boss2Exit", o + new Vector3(26, 0, 0));
             Trigger<Boss2MusicController>("Boss2Music", o + new Vector3(34, 0, 0));
-            Trigger<Level2EndTrigger>("Level2End", o + new Vector3(53, 0, 0));
+            Trigger<Level2EndTrigger>("Level2End", o + new Vector3(48, 0, 0));
 
             var clock = Pickup(Prefabs.Weapon<NoiseMakerPickup>(3), o + new Vector3(8, 0, 8), "GiftClock");
             clock.SetActive(false);
@@ -213,7 +214,7 @@ namespace Host
             Trigger<CheckpointScene>("CheckpointScene", o + new Vector3(4, 0, 0));
             Trigger<LockAndLoad>("LockAndLoad", o + new Vector3(12, 0, 0));
             Trigger<CratesExplainer>("CratesExplainer", o + new Vector3(16, 0, 6));
-            Trigger<EndLevel2Scene>("EndLevel2Scene", o + new Vector3(48, 0, 0));
+            Trigger<EndLevel2Scene>("EndLevel2Scene", o + new Vector3(44, 0, 6));
             Pickup(Prefabs.HealthPack, o + new Vector3(-8, 0, 0), "HealthPickup");
             Prefabs.Crate(null, o + new Vector3(16, 0, 8), Prefabs.Weapon<ShotgunPickup>(10));
         }
@@ -222,15 +223,15 @@ namespace Host
         {
             People(2, o, new Vector3(-4, 0, 6), new Vector3(6, 0, -6));
             Place(Prefabs.Zombie(2), o + new Vector3(18, 0, 4), "L2-zombie2", "Zombie2");
-            var first = Place(Prefabs.Boss3(0), o + new Vector3(42, 0, 4), "L2-boss-a", "BossA");
-            var second = Place(Prefabs.Boss3(1), o + new Vector3(42, 0, -4), "L2-boss-b", "BossB");
+            var first = Place(Prefabs.Boss3(0), o + new Vector3(38, 0, 4), "L2-boss-a", "BossA");
+            var second = Place(Prefabs.Boss3(1), o + new Vector3(38, 0, -4), "L2-boss-b", "BossB");
             first.GetComponent<Boss3Controller>().boss2 = second;
             second.GetComponent<Boss3Controller>().boss2 = first;
             Trigger<Boss3ExitController>("Boss3Exit", o + new Vector3(26, 0, 0));
             Trigger<Boss3MusicController>("Boss3Music", o + new Vector3(34, 0, 0));
             Trigger<FinalBossIntro>("FinalBossIntro", o + new Vector3(30, 0, 6));
             Trigger<TutorialTriggerBossWarning2>("TutorialBossWarning2", o + new Vector3(24, 0, 0));
-            Trigger<Level3EndTrigger>("Level3End", o + new Vector3(53, 0, 0));
+            Trigger<Level3EndTrigger>("Level3End", o + new Vector3(48, 0, 0));
             Trigger<WinGameTest>("WinGameTest", o + new Vector3(-13, 0, 8));
 
             var spawner = New("HumanSpawner", at: o + new Vector3(40, 0, 0)).Add<HumanSpawner>(s =>

@@ -67,7 +67,7 @@ public class GameSystemManager : MonoBehaviour, ISaveable
         soundManager = GetComponentInChildren<SoundManager>();
         savingWrapper = GetComponentInChildren<SavingWrapper>();
         SMS = GetComponentInChildren<SceneManagerSystem>();
-        // RestoreState uses this reference, while UpdateGameStats looks it up again on each call.
+        // UpdateGameStats and RestoreState look it up again on each call.
         LSM = FindObjectOfType<LevelSystemManager>();
 
         gameStats = new Dictionary<string, PlayerPerformanceStats>();
@@ -187,6 +187,7 @@ public class GameSystemManager : MonoBehaviour, ISaveable
 
     public void RestoreState(Object savedState)
     {
+        LSM = FindObjectOfType<LevelSystemManager>();
         saveLocal = FindObjectOfType<SavingWrapper>().saveLocal;
         
         if(saveLocal)

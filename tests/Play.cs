@@ -16,10 +16,10 @@ static class Play
     public static GameSystemManager GSM => GameSystemManager.Instance;
     public static UIController UI => GSM.UI;
 
-    /// <summary>Starts the player afresh, with saves in a new folder.</summary>
-    public static void Start()
+    /// <summary>Starts the player afresh, with saves in a new folder unless it restarts with the same data.</summary>
+    public static void Start(bool keepData = false)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Directory.CreateTempSubdirectory("zombie-game-").FullName);
+        if (!keepData) Environment.SetEnvironmentVariable("GAME_DATA_PATH", Directory.CreateTempSubdirectory("zombie-game-").FullName);
         GameHost.Boot();
     }
 
@@ -30,6 +30,21 @@ static class Play
         Frames();
         Click(UI.startMenu, "Demo");
         Seconds(12);
+    }
+
+    /// <summary>Plays from a new game through the levels' end triggers and win screens to a level.</summary>
+    public static void ReachLevel(int index)
+    {
+        NewGame();
+        for (int level = 1; level <= index; level++)
+        {
+            Player.position = GameObject.Find($"Level{level}End").transform.position;
+            var winScreen = level == 1 ? UI.sceneOver1 : UI.sceneOver2;
+            Until(() => winScreen.activeSelf);
+            Click(winScreen, "Continue");
+            Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == level && UI.HUD.activeSelf);
+            Seconds(3);
+        }
     }
 
     public static Transform Player => GSM.playerState.playerTransform;
@@ -68,7 +83,12 @@ static class Play
         }
     }
 
-    public static void Click(GameObject panel, string button) => panel.transform.Find(button).GetComponent<Button>().Click();
+    public static void Click(GameObject panel, string name)
+    {
+        var button = panel.transform.Find(name).GetComponent<Button>();
+        if (!button.isActiveAndEnabled) throw new InvalidOperationException(name + " is not on screen");
+        button.Click();
+    }
 
     public static void Tap(Key key)
     {

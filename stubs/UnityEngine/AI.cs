@@ -1,9 +1,28 @@
 // Stand-in for the Unity engine: navigation. An agent walks straight to its destination at its
-// speed in each physics step; every path is complete.
+// speed in each physics step; a path is complete when its end is on the walkable area.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.AI
 {
+    /// <summary>The baked walkable area of the loaded scene: the scene code adds the ground the bake covers.</summary>
+    public static class NavMesh
+    {
+        internal static readonly List<Bounds> areas = new List<Bounds>();
+        /// <summary>Stand-in hook: adds walkable ground (its x and z extent).</summary>
+        public static void AddWalkableArea(Bounds area) => areas.Add(area);
+
+        internal static bool Contains(Vector3 p) => areas.Count == 0 || areas.Any(a => p.x >= a.min.x && p.x <= a.max.x && p.z >= a.min.z && p.z <= a.max.z);
+
+        internal static Vector3 Clamp(Vector3 p)
+        {
+            if (Contains(p)) return p;
+            return areas.Select(a => new Vector3(Mathf.Clamp(p.x, a.min.x, a.max.x), p.y, Mathf.Clamp(p.z, a.min.z, a.max.z)))
+                .OrderBy(q => (q - p).sqrMagnitude).First();
+        }
+    }
+
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
 
     public sealed class NavMeshPath
@@ -24,7 +43,7 @@ namespace UnityEngine.AI
         public bool SetDestination(Vector3 position)
         {
             if (!isOnNavMesh) return false;
-            target = position;
+            target = NavMesh.Clamp(position);
             hasTarget = true;
             return true;
         }
@@ -35,12 +54,12 @@ namespace UnityEngine.AI
 
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
-            path.status = NavMeshPathStatus.PathComplete;
+            path.status = NavMesh.Contains(targetPosition) ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
             path.corners = new[] { transform.position, targetPosition };
             return true;
         }
         public bool Warp(Vector3 position) { transform.position = position; hasTarget = false; return true; }
-        public void Move(Vector3 offset) => transform.position += offset;
+        public void Move(Vector3 offset) => transform.position = NavMesh.Clamp(transform.position + offset);
 
         internal override void OnEngineDisable() { hasTarget = false; velocity = Vector3.zero; }
 

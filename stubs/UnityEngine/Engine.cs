@@ -57,6 +57,7 @@ namespace UnityEngine
             pendingScene = null;
             foreach (var root in roots.ToList())
                 if (!root.dontDestroyOnLoad && !root.isAsset) DestroyNow(root);
+            AI.NavMesh.areas.Clear();
             var old = activeScene;
             activeScene = new Scene(s.index, s.path);
             Build(s.build);
@@ -129,7 +130,7 @@ namespace UnityEngine
             scenes.Clear(); exceptions.Clear();
             pendingScene = null; activeScene = default; quitRequested = false;
             SceneManager.sceneLoaded = null; SceneManager.activeSceneChanged = null;
-            Time.Reset(); InputState.Reset(); Physics.ResetState(); AudioListener.volume = 1;
+            Time.Reset(); InputState.Reset(); Physics.ResetState(); AudioListener.volume = 1; AI.NavMesh.areas.Clear();
             context.Clear();
             Install();
         }

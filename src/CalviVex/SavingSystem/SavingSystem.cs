@@ -163,6 +163,7 @@ namespace CalviVex.SavingSystem
 
         private void RestoreState(Dictionary<string, object> state)
         {
+            RSM = FindObjectOfType<RoomManager>();
             List<int> visitedScenes = GetVisitedScenes(state);
             bool isVisited = false;
             if (visitedScenes.Contains(SceneManager.GetActiveScene().buildIndex))
