@@ -114,7 +114,7 @@ namespace Host
             });
             player.Add<SaveableEntity>().SetUniqueIdentifier("player-" + index);
             player.Add<PlayerSave>();
-            New("CoughCollider", player).Box(new Vector3(0.8f, 2, 0.8f), trigger: true, center: new Vector3(0, 1, 0)).gameObject.Add<ZombieCoughCollider>();
+            player.Add<ZombieCoughCollider>();
             return player;
         }
 

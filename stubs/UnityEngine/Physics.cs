@@ -166,7 +166,7 @@ namespace UnityEngine
                 if (!contacts.Contains(pair)) Report(pair, "Enter");
                 else Report(pair, "Stay");
             foreach (var pair in contacts)
-                if (!now.Contains(pair) && pair.Item1.Active && pair.Item2.Active) Report(pair, "Exit");
+                if (!now.Contains(pair) && pair.Item1.Active && pair.Item2.Active && !pair.Item1.bounds.Intersects(pair.Item2.bounds)) Report(pair, "Exit");
             contacts = now;
 
             foreach (var ps in Engine.LiveComponents<ParticleSystem>().Where(p => p.isPlaying).ToList())
