@@ -72,7 +72,7 @@ namespace Host
         /// <summary>A particle cloud; the box stands for the volume its particles fly through.</summary>
         public static GameObject Cloud(string name) => Get(name, go =>
         {
-            go.Box(new Vector3(2, 2, 6), trigger: true, center: new Vector3(0, 1, -3));
+            go.Box(new Vector3(2, 2, 6), trigger: true, center: new Vector3(0, 1, 3));
             go.Add<ParticleSystem>();
         });
 

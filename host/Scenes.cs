@@ -181,7 +181,7 @@ namespace Host
             bin.Add<Health>(h => { h.maxHealth = 30; h.currentHealth = 30; });
             bin.Add<TrashBinMovement>(t => t.parent = pivot.transform);
 
-            var smoke = Place(Prefabs.Cloud("Smoke"), o + new Vector3(-4, 0, 9), name: "Smoke");
+            var smoke = Place(Prefabs.Cloud("Smoke"), o + new Vector3(-4, 0, 3), name: "Smoke");
             smoke.Add<SmokeController>(s => s.particles1 = smoke.GetComponent<ParticleSystem>());
 
             Trigger<TutorialTriggerStartHere>("TutorialStartHere", o);

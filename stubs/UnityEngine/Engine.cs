@@ -113,7 +113,7 @@ namespace UnityEngine
             }
             ForEachBehaviour("Update");
             RunCoroutines(false);
-            foreach (var animator in LiveComponents<Animator>().ToList()) animator.FireDueEvents();
+            foreach (var animator in LiveComponents<Animator>().ToList()) animator.UpdateClips();
             ForEachBehaviour("LateUpdate");
             RunCoroutines(true);
             foreach (var d in pendingDestroys.ToList())

@@ -72,9 +72,10 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps its parameters and state. Clip events are clip data: when a parameter is set (a bool turned
-    /// on, a trigger, or an int set to the given value) the clip starts, and after its time the named
-    /// method is called on the object's scripts; turning the bool off stops the clip first.
+    /// Keeps its parameters and state. Clip events are clip data: at each animation update, a clip starts
+    /// when its parameter was turned on (a bool), fired (a trigger) or set to its value (an int) since
+    /// the last update, and after the clip's time the named method is called on the object's scripts;
+    /// a bool found off stops its clips.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -90,6 +91,7 @@ namespace UnityEngine
         public float speed = 1;
         public List<ClipEvent> clipEvents = new List<ClipEvent>();
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        [NonSerialized] readonly HashSet<string> changed = new HashSet<string>(), wasOn = new HashSet<string>();
         [NonSerialized] readonly List<(ClipEvent clip, float at)> playing = new List<(ClipEvent, float)>();
 
         /// <summary>The state last started with Play.</summary>
@@ -102,15 +104,9 @@ namespace UnityEngine
             return this;
         }
 
-        public void SetBool(string name, bool value)
-        {
-            bool old = GetBool(name);
-            parameters[name] = value;
-            if (value && !old) StartClips(name, 1);
-            if (!value && old) playing.RemoveAll(p => p.clip.parameter == name);
-        }
-        public void SetTrigger(string name) { parameters[name] = true; StartClips(name, 1); }
-        public void SetInteger(string name, int value) { parameters[name] = value; StartClips(name, value); }
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public void SetTrigger(string name) => changed.Add(name);
+        public void SetInteger(string name, int value) { parameters[name] = value; changed.Add(name); }
         public void SetFloat(string name, float value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
@@ -118,20 +114,27 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { currentState = stateName; playing.Clear(); }
         public void StopPlayback() { }
 
-        void StartClips(string name, int value)
-        {
-            if (speed <= 0) return;
-            foreach (var clip in clipEvents.Where(c => c.parameter == name && (c.anyValue || c.value == value)))
-                playing.Add((clip, Time.time + clip.time / speed));
-        }
+        bool IsBool(string name) => parameters.TryGetValue(name, out var v) && v is bool;
 
-        internal void FireDueEvents()
+        /// <summary>The animation update, once a frame after the scripts' Update.</summary>
+        internal void UpdateClips()
         {
+            foreach (var clip in clipEvents)
+            {
+                bool start = IsBool(clip.parameter)
+                    ? GetBool(clip.parameter) && !wasOn.Contains(clip.parameter)
+                    : changed.Contains(clip.parameter) && (clip.anyValue || GetInteger(clip.parameter) == clip.value);
+                if (start && speed > 0) playing.Add((clip, Time.time + clip.time / speed));
+            }
+            playing.RemoveAll(p => IsBool(p.clip.parameter) && !GetBool(p.clip.parameter));
+            changed.Clear();
             foreach (var p in playing.Where(p => p.at <= Time.time).ToList())
             {
                 playing.Remove(p);
                 if (isActiveAndEnabled) Engine.SendMessage(gameObject, p.clip.method, null);
             }
+            wasOn.Clear();
+            foreach (var p in parameters) if (p.Value is bool b && b) wasOn.Add(p.Key);
         }
     }
 }

@@ -37,6 +37,13 @@ namespace CalviVex.FriendlyAI
 
         public override State UpdateState()
         {
+            // Init runs before any room has reported its occupants, so an empty list is looked up
+            // again.
+            if (rooms.Count < 1)
+            {
+                rooms = RSM.GetMyRoomsAndNeighbors(NPC.gameObject);
+            }
+
             List<GameObject> zombies = RSM.GetZombiesInRooms(rooms);
             float dist = float.PositiveInfinity;
             foreach (GameObject zombie in zombies)
