@@ -42,7 +42,9 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
+        public bool playOnAwake = true;
         public bool isPlaying { get; private set; }
+        internal override void OnEngineEnable() { if (playOnAwake) Play(); }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
     }
