@@ -10,14 +10,19 @@ namespace Host
     {
         public const float FrameTime = 1f / 60;
 
-        public static void Boot()
+        /// <summary>Starts the game, or the named scene of the build (without the game's persistent systems).</summary>
+        public static void Boot(string scene = null)
         {
             Engine.Reset();
             ProjectSettings.Apply();
             Prefabs.Clear();
             Scenes.Register();
-            Object.Instantiate(Prefabs.GameSystemManager);
-            SceneManager.LoadScene(0);
+            if (scene != null) SceneManager.LoadScene(scene);
+            else
+            {
+                Object.Instantiate(Prefabs.GameSystemManager);
+                SceneManager.LoadScene(0);
+            }
             Engine.Step(FrameTime);
         }
 

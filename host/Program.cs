@@ -5,15 +5,16 @@ using UnityEngine;
 
 namespace Host
 {
-    /// <summary>Starts the game on the stand-in engine and runs frames in real time until the game
-    /// quits, or for the number of seconds given with --seconds.</summary>
+    /// <summary>Starts the game on the stand-in engine (or the scene given with --scene) and runs frames
+    /// in real time until the game quits, or for the number of seconds given with --seconds.</summary>
     static class Program
     {
         static void Main(string[] args)
         {
             int at = Array.IndexOf(args, "--seconds");
             double limit = at >= 0 ? double.Parse(args[at + 1]) : double.PositiveInfinity;
-            GameHost.Boot();
+            int scene = Array.IndexOf(args, "--scene");
+            GameHost.Boot(scene >= 0 ? args[scene + 1] : null);
             var clock = Stopwatch.StartNew();
             string shown = null;
             for (long frame = 1; !Engine.quitRequested && clock.Elapsed.TotalSeconds < limit; frame++)

@@ -23,7 +23,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly LoopContext context = new LoopContext();
         static (int index, string path, Action build)? pendingScene;
-        static int building;
+        internal static int building;
 
         internal static Scene activeScene;
 
@@ -370,17 +370,15 @@ namespace UnityEngine
             var source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null) return original.ShallowCopy();
             var map = new Dictionary<object, Object>(ReferenceEqualityComparer.Instance);
-            GameObject clone = null;
-            Engine.Build(() =>
-            {
-                clone = CopyHierarchy(source, map);
-                foreach (var pair in map.ToList())
-                    if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map);
-                clone.name = source.name + "(Clone)";
-                if (parent != null) clone.transform.SetParent(parent, false);
-                else { clone.transform.position = source.transform.position; clone.transform.rotation = source.transform.rotation; }
-                if (position.HasValue) { clone.transform.position = position.Value; clone.transform.rotation = rotation.Value; }
-            });
+            Engine.building++;
+            var clone = CopyHierarchy(source, map);
+            foreach (var pair in map.ToList())
+                if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map);
+            clone.name = source.name + "(Clone)";
+            if (parent != null) clone.transform.SetParent(parent, false);
+            else { clone.transform.position = source.transform.position; clone.transform.rotation = source.transform.rotation; }
+            if (position.HasValue) { clone.transform.position = position.Value; clone.transform.rotation = rotation.Value; }
+            if (--Engine.building == 0) Engine.Awaken(clone);
             return map[original];
         }
 

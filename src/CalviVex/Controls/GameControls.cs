@@ -49,10 +49,14 @@ namespace CalviVex.Controls
 
         void OnEnable()
         {
+            playerInput.SaveMenu.OpenMenu.performed += OnSaveMenu;
+            playerInput.SaveMenu.Enable();
         }
 
         void OnDisable()
         {
+            playerInput.SaveMenu.OpenMenu.performed -= OnSaveMenu;
+            playerInput.SaveMenu.Disable();
         }
     }
 }
