@@ -28,7 +28,6 @@ namespace UnityEngine.AI
     public sealed class NavMeshPath
     {
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public Vector3[] corners { get; internal set; } = Array.Empty<Vector3>();
     }
 
     public class NavMeshAgent : Behaviour
@@ -55,10 +54,8 @@ namespace UnityEngine.AI
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
             path.status = NavMesh.Contains(targetPosition) ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
-            path.corners = new[] { transform.position, targetPosition };
             return true;
         }
-        public bool Warp(Vector3 position) { transform.position = position; hasTarget = false; return true; }
         public void Move(Vector3 offset) => transform.position = NavMesh.Clamp(transform.position + offset);
 
         internal override void OnEngineDisable() { hasTarget = false; velocity = Vector3.zero; }

@@ -250,7 +250,6 @@ namespace UnityEngine
                 co.waitFor = top.Current;
                 co.yieldFrame = Time.frameCount;
                 if (co.waitFor is WaitForSeconds ws) co.resumeAt = Time.time + ws.seconds;
-                else if (co.waitFor is WaitForSecondsRealtime wr) co.resumeAt = Time.unscaledTime + wr.seconds;
                 return;
             }
         }
@@ -266,7 +265,6 @@ namespace UnityEngine
                 {
                     WaitForEndOfFrame _ => true,
                     WaitForSeconds _ => Time.time >= co.resumeAt && Time.frameCount > co.yieldFrame,
-                    WaitForSecondsRealtime _ => Time.unscaledTime >= co.resumeAt,
                     Coroutine other => other.done,
                     _ => Time.frameCount > co.yieldFrame,
                 };

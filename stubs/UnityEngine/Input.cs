@@ -57,8 +57,6 @@ namespace UnityEngine.InputSystem
 
         public KeyControl this[Key key] => keys[key];
         public KeyControl tabKey => keys[Key.Tab];
-        public KeyControl escapeKey => keys[Key.Escape];
-        public KeyControl spaceKey => keys[Key.Space];
         internal IEnumerable<ButtonControl> allKeys => keys.Values;
         internal ButtonControl Find(string name) => keys.Values.FirstOrDefault(k => k.name == name);
     }
@@ -68,12 +66,11 @@ namespace UnityEngine.InputSystem
         public static Mouse current { get; internal set; } = new Mouse();
         public Vector2Control position { get; } = new Vector2Control();
         public ButtonControl leftButton { get; } = new ButtonControl("leftButton");
-        public ButtonControl rightButton { get; } = new ButtonControl("rightButton");
-        internal ButtonControl Find(string name) => name == "leftButton" ? leftButton : name == "rightButton" ? rightButton : null;
+        internal ButtonControl Find(string name) => name == "leftButton" ? leftButton : null;
     }
 
     public enum InputActionType { Value, Button, PassThrough }
-    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
 
     public sealed class InputActionMap
     {
@@ -87,7 +84,6 @@ namespace UnityEngine.InputSystem
             actions.Add(action);
             return action;
         }
-        public InputAction FindAction(string actionName) => actions.FirstOrDefault(a => a.name == actionName);
         public void Enable() { foreach (var a in actions) a.Enable(); }
         public void Disable() { foreach (var a in actions) a.Disable(); }
     }
@@ -97,7 +93,6 @@ namespace UnityEngine.InputSystem
         public struct CallbackContext
         {
             internal InputAction action;
-            public InputActionPhase phase => action.phase;
             public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
         }
 
@@ -116,7 +111,7 @@ namespace UnityEngine.InputSystem
         public string name { get; }
         public InputActionType type { get; }
         public bool enabled { get; private set; }
-        public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
+        InputActionPhase phase = InputActionPhase.Disabled;
         public event Action<CallbackContext> started, performed, canceled;
         readonly List<Binding> bindings = new List<Binding>();
         object value;
@@ -233,7 +228,6 @@ namespace UnityEngine.InputSystem
         {
             foreach (var k in Keyboard.current.allKeys) k.EndFrame();
             Mouse.current.leftButton.EndFrame();
-            Mouse.current.rightButton.EndFrame();
         }
 
         internal static void Reset() { actions.Clear(); Keyboard.current = new Keyboard(); Mouse.current = new Mouse(); }
@@ -244,7 +238,7 @@ namespace UnityEngine
 {
     using UnityEngine.InputSystem;
 
-    public enum KeyCode { None, LeftArrow, RightArrow, UpArrow, DownArrow, Space, Escape, Tab }
+    public enum KeyCode { LeftArrow, RightArrow }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch { public int fingerId; public TouchPhase phase; }
 
@@ -252,12 +246,10 @@ namespace UnityEngine
     public static class Input
     {
         static InputSystem.Controls.ButtonControl Key(KeyCode k) => Keyboard.current[Enum.Parse<Key>(k.ToString())];
-        static InputSystem.Controls.ButtonControl Button(int b) => b == 0 ? Mouse.current.leftButton : Mouse.current.rightButton;
-        public static bool GetKey(KeyCode k) => Key(k).isPressed;
-        public static bool GetKeyDown(KeyCode k) => Key(k).wasPressedThisFrame;
         public static bool GetKeyUp(KeyCode k) => Key(k).wasReleasedThisFrame;
-        public static bool GetMouseButton(int button) => Button(button).isPressed;
-        public static bool GetMouseButtonDown(int button) => Button(button).wasPressedThisFrame;
+        /// <summary>Button 0 is the left mouse button, the only one the scripts read.</summary>
+        public static bool GetMouseButton(int button) => Mouse.current.leftButton.isPressed;
+        public static bool GetMouseButtonDown(int button) => Mouse.current.leftButton.wasPressedThisFrame;
         /// <summary>There is no touch screen on these machines.</summary>
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, VelocityChange }
 
     public abstract class Collider : Component
     {
@@ -66,13 +66,7 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic) return;
-            velocity += mode switch
-            {
-                ForceMode.Force => force * Time.deltaTime / mass,
-                ForceMode.Acceleration => force * Time.deltaTime,
-                ForceMode.Impulse => force / mass,
-                _ => force,
-            };
+            velocity += mode == ForceMode.Force ? force * Time.deltaTime / mass : force;
         }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
 
@@ -110,7 +104,6 @@ namespace UnityEngine
         static HashSet<(Collider, Collider, bool)> contacts = new HashSet<(Collider, Collider, bool)>();
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) => ignored[layer1, layer2] = ignored[layer2, layer1] = ignore;
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored[layer1, layer2];
         internal static void ResetState() { Array.Clear(ignored); contacts.Clear(); gravity = new Vector3(0, -9.81f, 0); }
 
         static IEnumerable<Collider> Colliders() => Engine.LiveComponents<Collider>().Where(c => c.enabled).ToList();

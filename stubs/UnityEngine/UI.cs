@@ -7,8 +7,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>A call stored with the event, as the Inspector wires it: a target, a method and an optional argument.</summary>
@@ -63,19 +61,13 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        [NonSerialized] UnityAction listeners;
-        public void AddListener(UnityAction call) => listeners += call;
-        public void RemoveListener(UnityAction call) => listeners -= call;
-        public void Invoke() { InvokePersistent(null, false); listeners?.Invoke(); }
+        public void Invoke() => InvokePersistent(null, false);
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        [NonSerialized] UnityAction<T0> listeners;
-        public void AddListener(UnityAction<T0> call) => listeners += call;
-        public void RemoveListener(UnityAction<T0> call) => listeners -= call;
-        public void Invoke(T0 arg0) { InvokePersistent(arg0, true); listeners?.Invoke(arg0); }
+        public void Invoke(T0 arg0) => InvokePersistent(arg0, true);
     }
 }
 
@@ -83,7 +75,7 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : Behaviour
     {
-        public static EventSystem current { get; set; }
+        public static EventSystem current { get; private set; }
         public GameObject currentSelectedGameObject { get; private set; }
         /// <summary>Stand-in for the pointer's raycast: the UI object under the pointer, if any.</summary>
         public GameObject pointerOverObject;
