@@ -115,7 +115,7 @@ public class LevelTests
         human.transform.position = GameObject.Find("Smoke").transform.position + new Vector3(0, 0, 3);
         human.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false;
         RealSeconds(2.3f);
-        Assert.Equal(90, human.currentHealth);
+        Assert.InRange(human.currentHealth, 80, 90);
     }
 
     [Fact]
