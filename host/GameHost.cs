@@ -1,3 +1,4 @@
+// Host, the stand-in for the Unity player: the player's start-up and a text view of the screen.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,3 +1,4 @@
+// Host, the stand-in for the Unity player: the GameSystemManager prefab with the menus and HUD.
 using System.Linq;
 using CalviVex.SavingSystem;
 using CalviVex.UI;

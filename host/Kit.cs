@@ -1,3 +1,4 @@
+// Host, the stand-in for the Unity player: helpers for the scene code, as the editor places and wires objects.
 using System;
 using TMPro;
 using UnityEngine;

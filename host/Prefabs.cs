@@ -1,3 +1,4 @@
+// Host, the stand-in for the Unity player: the prefab assets the scene files reference.
 using System;
 using System.Collections.Generic;
 using CalviVex.SavingSystem;

@@ -1,3 +1,4 @@
+// Host, the stand-in for the Unity player: the console program that starts the game.
 using System;
 using System.Diagnostics;
 using System.Threading;

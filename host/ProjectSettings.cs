@@ -1,3 +1,4 @@
+// Host, the stand-in for the Unity player: the project's settings (layers and layer collisions).
 using UnityEngine;
 
 namespace Host

@@ -1,3 +1,4 @@
+// Host, the stand-in for the Unity player: what the scene files hold.
 using System;
 using System.Collections.Generic;
 using System.Linq;
