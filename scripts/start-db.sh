@@ -12,8 +12,15 @@ fi
 if [ -z "$(pg_lsclusters -h)" ]; then
   $sudo pg_createcluster "$(ls /usr/lib/postgresql | sort -V | tail -1)" main >/dev/null
 fi
-read -r version cluster _ status _ < <(pg_lsclusters -h | head -1)
-[ "$status" = online ] || $sudo pg_ctlcluster "$version" "$cluster" start
+read -r version cluster port status _ datadir _ < <(pg_lsclusters -h | head -1)
+if [ "$status" != online ]; then
+  # The cluster is down, so a socket lock naming its data directory was left by a server that is
+  # gone (say, a machine restored from a snapshot); its process id may now belong to another
+  # program, and the server would refuse to start over it.
+  lock="/var/run/postgresql/.s.PGSQL.$port.lock"
+  [ "$(sed -n 2p "$lock" 2>/dev/null)" = "$datadir" ] && $sudo rm -f "$lock"
+  $sudo pg_ctlcluster "$version" "$cluster" start
+fi
 
 as_postgres() { $sudo runuser -u postgres -- "$@"; }
 as_postgres psql -qtAc "SELECT 1 FROM pg_roles WHERE rolname = 'game'" | grep -q 1 \
