@@ -139,6 +139,9 @@ public class FlowTests
         Until(() => Ammo == 11);
         Assert.Equal(new Vector3(4, 0, -2), Player.position);
         Assert.True(UI.HUD.activeSelf && UI.isPlaying && !UI.remoteLoad.activeSelf);
+        Tap(Key.Escape);
+        Click(UI.inGameMenu, "Load");
+        Until(() => list.childCount == 11);
     }
 
     [Fact]

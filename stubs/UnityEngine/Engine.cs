@@ -100,7 +100,6 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Install();
-            context.RunPending();
             if (pendingScene.HasValue) LoadPendingScene();
             Time.Advance(deltaTime);
             InputState.Update();
@@ -119,6 +118,8 @@ namespace UnityEngine
             foreach (var d in pendingDestroys.ToList())
                 if (d.at <= Time.time) { pendingDestroys.Remove(d); DestroyNow(d.obj); }
             InputState.EndFrame();
+            // Async continuations run after the frame's scripts, as Unity's delayed tasks do, so an
+            // object activated by one gets its Start before any later continuation runs.
             context.RunPending();
         }
 

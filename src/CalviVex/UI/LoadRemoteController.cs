@@ -68,6 +68,7 @@ namespace CalviVex.UI
                         GO.SetActive(true);
                     }
                 }
+                loading = false;
             }
         }
 
