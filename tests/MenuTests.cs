@@ -117,6 +117,7 @@ public class MenuTests
         Assert.Equal(("(555) 123-4567", "1234"), (form.phone.text, form.zip.text));
         Click(UI.updateAccount, "Submit");
         Until(() => UI.settings.activeSelf);
+        Assert.False(UI.updateAccount.activeSelf);
         Until(() => new ApplicationUserRepository().GetApplicationUserById(user.Id).Result.City == "Bergen");
         Assert.Equal("(555) 123-4567", new ApplicationUserRepository().GetApplicationUserById(user.Id).Result.PhoneNumber);
     }

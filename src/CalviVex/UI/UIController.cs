@@ -486,6 +486,7 @@ namespace CalviVex.UI
             localLoad.SetActive(false);
             remoteLoad.SetActive(false);
             createAccount.SetActive(false);
+            updateAccount.SetActive(false);
             inGameMenu.SetActive(false);
             settings.SetActive(false);
             gameOver.SetActive(false);
