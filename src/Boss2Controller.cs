@@ -24,6 +24,7 @@ public class Boss2Controller : BossNpcController
     /// </summary>
     public override void StartAttack()
     {
+        isAttacking = true;
         agent.isStopped = true;
         agent.velocity = Vector3.zero;
         ResetAnimator();
@@ -38,6 +39,7 @@ public class Boss2Controller : BossNpcController
     /// </summary>
     public void StartAttack2()
     {
+        isAttacking = true;
         agent.isStopped = true;
         agent.velocity = Vector3.zero;
         ResetAnimator();
@@ -53,6 +55,7 @@ public class Boss2Controller : BossNpcController
     /// </summary>
     public void StartAttack3()
     {
+        isAttacking = true;
         agent.isStopped = true;
         agent.velocity = Vector3.zero;
         ResetAnimator();

@@ -39,9 +39,18 @@ public class BossTests
         var boss = Find<Boss2Controller>("Boss");
         boss.timeBetweenHitEvents = 0;
         Player.position = boss.transform.position + new Vector3(0, 0, -1.5f);
-        Until(() => boss.currentState is BossAI.Attack, 3);
+        Until(() => boss.currentState is BossAI.Attack && boss.isAttacking, 3);
+        var animator = boss.GetComponent<Animator>();
+        int type = animator.GetInteger("AttackType");
+        Assert.Contains(type, new[] { 0, 1 });
+        Assert.True(GSM.soundManager.sounds.First(s => s.name == (type == 0 ? "boss2kick" : "boss2punch")).source.isPlaying);
+        var other = GSM.soundManager.sounds.First(s => s.name == (type == 0 ? "boss2punch" : "boss2kick")).source;
+        Until(() =>
+        {
+            Assert.Equal((type, false), (animator.GetInteger("AttackType"), other.isPlaying));
+            return !boss.isAttacking;
+        }, 2);
         Until(() => GSM.playerState.health.currentHealth < 200, 2);
-        Assert.Contains(boss.GetComponent<Animator>().GetInteger("AttackType"), new[] { 0, 1 });
 
         boss.GetComponent<Health>().Damage(10);
         Until(() => boss.currentState is BossAI.Attack && boss.GetComponent<Animator>().GetInteger("AttackType") == 2, 3);
