@@ -151,10 +151,10 @@ namespace Host
 
             ui.settings = Panel(canvas, "Settings");
             var settings = ui.settings.Add<SettingsController>();
-            Slider(ui.settings, "MasterVolume", 1, settings, nameof(SettingsController.SetMasterVolume));
-            Slider(ui.settings, "MusicVolume", 1, settings, nameof(SettingsController.SetMusicVolume));
-            Slider(ui.settings, "SoundEffectsVolume", 1, settings, nameof(SettingsController.SetSoundEffectsVolume));
-            Slider(ui.settings, "CommentaryVolume", 1, settings, nameof(SettingsController.SetCommentaryVolume));
+            Slider(ui.settings, "MasterVolume", 1, settings, nameof(SettingsController.SetMasterVolume), settings.masterVolume);
+            Slider(ui.settings, "MusicVolume", 1, settings, nameof(SettingsController.SetMusicVolume), settings.musicVolume);
+            Slider(ui.settings, "SoundEffectsVolume", 1, settings, nameof(SettingsController.SetSoundEffectsVolume), settings.soundEffectsVolume);
+            Slider(ui.settings, "CommentaryVolume", 1, settings, nameof(SettingsController.SetCommentaryVolume), settings.commentaryVolume);
             Button(ui.settings, "MaleAvatar", settings, nameof(SettingsController.SelectAvatar), 0);
             Button(ui.settings, "FemaleAvatar", settings, nameof(SettingsController.SelectAvatar), 1);
             Button(ui.settings, "Account", ui, nameof(UIController.OpenAccountInformation));

@@ -56,9 +56,9 @@ namespace Host
 
         public static TMP_InputField Field(GameObject parent, string name) => New(name, parent).Add<TMP_InputField>();
 
-        public static Slider Slider(GameObject parent, string name, float max, UnityEngine.Object target = null, string method = null)
+        public static Slider Slider(GameObject parent, string name, float max, UnityEngine.Object target = null, string method = null, float value = 0)
         {
-            var slider = New(name, parent).Add<Slider>(s => s.maxValue = max);
+            var slider = New(name, parent).Add<Slider>(s => { s.maxValue = max; s.value = value; });
             if (target != null) slider.onValueChanged.AddPersistentListener(target, method);
             return slider;
         }

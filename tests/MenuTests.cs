@@ -183,11 +183,15 @@ public class MenuTests
         Tap(Key.Escape);
         Click(UI.inGameMenu, "Settings");
         Until(() => !GSM.soundManager.isCommentaryPlaying);
+        var sliders = new[] { "MasterVolume", "MusicVolume", "SoundEffectsVolume", "CommentaryVolume" }.Select(n => UI.settings.transform.Find(n).GetComponent<Slider>().value);
+        Assert.Equal(new[] { 1f, 0.5f, 0.5f, 0.5f }, sliders);
+        var music = GSM.soundManager.currentMusicTrack;
+        Assert.Equal("level1Music", music.name);
+        UI.settings.transform.Find("MasterVolume").GetComponent<Slider>().value = 0;
+        Assert.Equal(0, music.source.volume);
         UI.settings.transform.Find("MasterVolume").GetComponent<Slider>().value = 0.5f;
         UI.settings.transform.Find("MusicVolume").GetComponent<Slider>().value = 0.8f;
         Assert.Equal(0.4f, GSM.soundManager.musicVolume, 3);
-        var music = GSM.soundManager.currentMusicTrack;
-        Assert.Equal("level1Music", music.name);
         Assert.Equal(0.4f, music.source.volume, 3);
 
         Click(UI.settings, "FemaleAvatar");
