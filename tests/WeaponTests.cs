@@ -97,6 +97,14 @@ public class WeaponTests
         Assert.Equal(75, zombie.currentHealth);
         Assert.Equal(11, Inventory.GetAmmo(WeaponType.Pistol));
         Assert.Empty(GameObject.FindObjectsOfType<MuzzleFlash>());
+
+        var smoke = GameObject.Find("Smoke").transform.position;
+        Player.position = smoke + new Vector3(0, 0, -3);
+        Seconds(2);
+        zombie.transform.position = smoke + new Vector3(0, 0, 4);
+        Aim(zombie.transform.position);
+        Shoot(20);
+        Assert.Equal(50, zombie.currentHealth);
     }
 
     [Fact]

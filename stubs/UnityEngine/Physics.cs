@@ -140,7 +140,8 @@ namespace UnityEngine
             foreach (var rb in Engine.LiveComponents<Rigidbody>().ToList()) rb.Integrate(dt);
             foreach (var agent in Engine.LiveComponents<AI.NavMeshAgent>().ToList()) agent.Tick(dt);
 
-            var all = Colliders().ToList();
+            // A particle system has no collider: its cloud's volume raises only OnParticleCollision.
+            var all = Colliders().Where(c => c.GetComponent<ParticleSystem>() == null).ToList();
             var boxes = all.Select(c => c.bounds).ToList();
             var bodies = all.Select(c => c.attachedRigidbody).ToList();
             var now = new HashSet<(Collider, Collider, bool)>();
