@@ -134,14 +134,47 @@ public class FlowTests
         Click(UI.startMenu, "Login");
         var list = UI.remoteLoad.transform.Find("Panel");
         Until(() => list.childCount == 11);
-        var item = list.Cast<Transform>().First(t => t.name == "MenuItem(Clone)" && t.Find("Text").GetComponent<TMP_Text>().text == newest.SaveTime.ToString());
-        item.GetComponent<UnityEngine.UI.Button>().Click();
+        void PickNewest() => list.Cast<Transform>().First(t => t.name == "MenuItem(Clone)" && t.Find("Text").GetComponent<TMP_Text>().text == newest.SaveTime.ToString())
+            .GetComponent<UnityEngine.UI.Button>().Click();
+        PickNewest();
         Until(() => Ammo == 11);
         Assert.Equal(new Vector3(4, 0, -2), Player.position);
         Assert.True(UI.HUD.activeSelf && UI.isPlaying && !UI.remoteLoad.activeSelf);
         Tap(Key.Escape);
         Click(UI.inGameMenu, "Load");
         Until(() => list.childCount == 11);
+
+        PickNewest();
+        Until(() => Ammo == 11);
+        Seconds(1);
+        Player.position = GameObject.Find("Level1End").transform.position;
+        Until(() => UI.sceneOver1.activeSelf);
+        Click(UI.sceneOver1, "Continue");
+        Until(() => SceneManager.GetActiveScene().buildIndex == 1 && UI.HUD.activeSelf);
+        Seconds(3);
+        Player.position += new Vector3(-2, 0, -4);
+        GSM.playerState.health.Damage(30);
+        Find<Health>("Zombie1").Damage(40);
+        var (position, health) = (Player.position, GSM.playerState.health.currentHealth);
+        RealSeconds(1.1f);
+        int rows = Rows();
+        Tap(Key.Escape);
+        Click(UI.inGameMenu, "Save");
+        Until(() => Rows() == rows + 1);
+        newest = new SavedGameRepository().GetUserSavedGames(user.Id).Result.OrderBy(g => g.Id).Last();
+
+        Start();
+        login = UI.startMenu.GetComponent<StartMenuController>();
+        login.userName.Type(name);
+        login.password.Type("secret");
+        Click(UI.startMenu, "Login");
+        list = UI.remoteLoad.transform.Find("Panel");
+        Until(() => list.childCount == 11);
+        PickNewest();
+        Until(() => SceneManager.GetActiveScene().buildIndex == 1 && Ammo == 11);
+        Assert.Equal(position, Player.position);
+        Assert.Equal((health, WeaponType.Pistol), (GSM.playerState.health.currentHealth, GSM.playerState.weapon.CurrentWeaponType));
+        Assert.Equal(60, Find<Health>("Zombie1").currentHealth);
     }
 
     [Fact]

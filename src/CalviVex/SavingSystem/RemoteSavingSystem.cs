@@ -150,9 +150,12 @@ namespace CalviVex.SavingSystem
         private IEnumerator RestoreGameById(Dictionary<string,object> state){
             // This will "Restore" the last state the game was in.
             if(state.ContainsKey("scene")){
-                // The parsed index is never used, so a save from another scene is applied to
-                // whichever scene is active.
+                // A save from another scene loads that scene first, then restores there.
                 int savedSceneIndex = int.Parse(state["scene"].ToString());
+                if(savedSceneIndex != SceneManager.GetActiveScene().buildIndex){
+                    SceneManager.LoadScene(savedSceneIndex);
+                    yield return new WaitForSeconds(0.2f);
+                }
             }
             Debug.Log("I AM IN THE RESTORE GAME BY ID FUNCTION");
             GSM.UI.StartSceneMusic(SceneManager.GetActiveScene().buildIndex);
@@ -220,8 +223,7 @@ namespace CalviVex.SavingSystem
                     }
 
                     
-                    // Throws KeyNotFoundException if that first component has no "scene" entry,
-                    // which aborts the whole save.
+                    // Every entity's first component records the scene it was captured in.
                     int sceneIndex = int.Parse(girlD["scene"].ToString());
                     // Only entries for the active scene are checked against live objects. Entries
                     // from other scenes cannot be matched here and are kept.
