@@ -58,6 +58,7 @@ public class NpcTests
     {
         NewGame();
         var corpse = Find<Food>("Zombie2");
+        corpse.transform.position += new Vector3(2.5f, 0, 2.5f);
         corpse.GetComponent<Health>().Damage(100);
         var zombie = Find<EnemyNpcControllerBase>("Zombie1");
         zombie.GetComponent<Health>().currentHealth = 50;
@@ -109,6 +110,7 @@ public class NpcTests
         Assert.IsType<Friendly.Flee>(human.currentState);
         Seconds(1);
         Assert.True(Vector3.Distance(human.transform.position, zombie.position) > 5);
+        Until(() => human.ReachedDestination(), 3);
     }
 
     [Fact]
@@ -149,6 +151,8 @@ public class NpcTests
         Find<Transform>("Zombie1").position = civilian.transform.position + new Vector3(4, 0, 0);
         Frames(3);
         Assert.Equal(HealthyNpcController.CharacterState.Scared, civilian.currentCharacterState);
+        RealSeconds(2);
+        Assert.Equal((0, 3), (civilian.transform.position.y, Rooms.GetHumanNPCCount()));
 
         civilian.GetComponent<Health>().Damage(100);
         Assert.Equal(HealthyNpcController.CharacterState.Dead, civilian.currentCharacterState);

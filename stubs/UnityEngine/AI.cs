@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: navigation. An agent walks straight to its destination at its
-// speed in each physics step; a path is complete when its end is on the walkable area.
+// speed in each physics step, at its own height; a path is complete when its end is on the
+// walkable area.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,10 +11,10 @@ namespace UnityEngine.AI
     public static class NavMesh
     {
         internal static readonly List<Bounds> areas = new List<Bounds>();
-        /// <summary>Stand-in hook: adds walkable ground (its x and z extent).</summary>
+        /// <summary>Stand-in hook: adds walkable ground (its extent and the heights a path ends at).</summary>
         public static void AddWalkableArea(Bounds area) => areas.Add(area);
 
-        internal static bool Contains(Vector3 p) => areas.Count == 0 || areas.Any(a => p.x >= a.min.x && p.x <= a.max.x && p.z >= a.min.z && p.z <= a.max.z);
+        internal static bool Contains(Vector3 p) => areas.Count == 0 || areas.Any(a => a.Contains(p));
 
         internal static Vector3 Clamp(Vector3 p)
         {
@@ -56,7 +57,7 @@ namespace UnityEngine.AI
             path.status = NavMesh.Contains(targetPosition) ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
             return true;
         }
-        public void Move(Vector3 offset) => transform.position = NavMesh.Clamp(transform.position + offset);
+        public void Move(Vector3 offset) => transform.position = NavMesh.Clamp(transform.position + Flat(offset));
 
         internal override void OnEngineDisable() { hasTarget = false; velocity = Vector3.zero; }
 
@@ -64,10 +65,12 @@ namespace UnityEngine.AI
         {
             if (!isActiveAndEnabled || !hasTarget) return;
             Vector3 to = Flat(target - transform.position);
-            if (isStopped || to.magnitude <= Math.Max(stoppingDistance, 0.05f)) { velocity = Vector3.zero; return; }
+            if (isStopped || to.magnitude <= stoppingDistance) { velocity = Vector3.zero; return; }
+            // Within its step of the destination it arrives: it stands on it, at its own height.
+            if (to.magnitude <= Math.Max(speed * dt, 0.05f)) { transform.position = new Vector3(target.x, transform.position.y, target.z); velocity = Vector3.zero; return; }
             Vector3 dir = to.normalized;
             velocity = dir * speed;
-            transform.position += dir * Math.Min(speed * dt, to.magnitude);
+            transform.position += dir * speed * dt;
             transform.rotation = Quaternion.LookRotation(dir);
         }
 
