@@ -108,11 +108,18 @@ public class FlowTests
         new ApplicationUserRepository().Add(user).Wait();
         int Rows() => new SavedGameRepository().GetUserSavedGames(user.Id).Result.Count();
 
-        Start();
-        var login = UI.startMenu.GetComponent<StartMenuController>();
-        login.userName.Type(name);
-        login.password.Type("secret");
-        Click(UI.startMenu, "Login");
+        void StartAndLogIn()
+        {
+            Start();
+            var login = UI.startMenu.GetComponent<StartMenuController>();
+            login.userName.Type(name);
+            login.password.Type("secret");
+            Click(UI.startMenu, "Login");
+        }
+        SavedGame Newest() => new SavedGameRepository().GetUserSavedGames(user.Id).Result.OrderBy(g => g.Id).Last();
+        Transform List() => UI.remoteLoad.transform.Find("Panel");
+
+        StartAndLogIn();
         Until(() => UI.introduction.activeSelf);
         Seconds(12);
         Until(() => Rows() == 1);
@@ -122,19 +129,14 @@ public class FlowTests
         Tap(Key.Escape);
         Click(UI.inGameMenu, "Save");
         Until(() => Rows() == 2);
-        var newest = new SavedGameRepository().GetUserSavedGames(user.Id).Result.OrderBy(g => g.Id).Last();
+        var newest = Newest();
         Assert.Contains("player-0", newest.GameData);
         for (int i = 0; i < 10; i++)
             new SavedGameRepository().Add(new SavedGame { GameId = 1, UserId = user.Id, SaveTime = new DateTime(2020, 1, 1).AddDays(i), GameData = "{}" }).Wait();
 
-        Start();
-        login = UI.startMenu.GetComponent<StartMenuController>();
-        login.userName.Type(name);
-        login.password.Type("secret");
-        Click(UI.startMenu, "Login");
-        var list = UI.remoteLoad.transform.Find("Panel");
-        Until(() => list.childCount == 11);
-        void PickNewest() => list.Cast<Transform>().First(t => t.name == "MenuItem(Clone)" && t.Find("Text").GetComponent<TMP_Text>().text == newest.SaveTime.ToString())
+        StartAndLogIn();
+        Until(() => List().childCount == 11);
+        void PickNewest() => List().Cast<Transform>().First(t => t.name == "MenuItem(Clone)" && t.Find("Text").GetComponent<TMP_Text>().text == newest.SaveTime.ToString())
             .GetComponent<UnityEngine.UI.Button>().Click();
         PickNewest();
         Until(() => Ammo == 11);
@@ -142,7 +144,7 @@ public class FlowTests
         Assert.True(UI.HUD.activeSelf && UI.isPlaying && !UI.remoteLoad.activeSelf);
         Tap(Key.Escape);
         Click(UI.inGameMenu, "Load");
-        Until(() => list.childCount == 11);
+        Until(() => List().childCount == 11);
 
         PickNewest();
         Until(() => Ammo == 11);
@@ -161,15 +163,10 @@ public class FlowTests
         Tap(Key.Escape);
         Click(UI.inGameMenu, "Save");
         Until(() => Rows() == rows + 1);
-        newest = new SavedGameRepository().GetUserSavedGames(user.Id).Result.OrderBy(g => g.Id).Last();
+        newest = Newest();
 
-        Start();
-        login = UI.startMenu.GetComponent<StartMenuController>();
-        login.userName.Type(name);
-        login.password.Type("secret");
-        Click(UI.startMenu, "Login");
-        list = UI.remoteLoad.transform.Find("Panel");
-        Until(() => list.childCount == 11);
+        StartAndLogIn();
+        Until(() => List().childCount == 11);
         PickNewest();
         Until(() => SceneManager.GetActiveScene().buildIndex == 1 && Ammo == 11);
         Assert.Equal(position, Player.position);
