@@ -27,12 +27,17 @@ public class BlinkingLight : MonoBehaviour
             light.enabled = true;
             // With blinkInterval2 set, the light is on for blinkInterval2, off for blinkInterval2,
             // then dark for blinkInterval. For example, 0.2 and 1 repeat every 1.4 seconds.
+            // Without it, the light is on for blinkInterval, then dark for blinkInterval.
             if (blinkInterval2 != 0.0f)
             {
                 yield return new WaitForSeconds(blinkInterval2);
                 light.enabled = false;
                 yield return new WaitForSeconds(blinkInterval2);
                 light.enabled = true;
+            }
+            else
+            {
+                yield return new WaitForSeconds(blinkInterval);
             }
             light.enabled = false;
 

@@ -27,8 +27,9 @@ public class GlobalSetingScriptManager : MonoBehaviour
 
     public void MuteAll()
     {
-        // Saves the current volume before muting, so UnmuteAll can restore it.
-        volume = AudioListener.volume;
+        // Saves the current volume before muting, so UnmuteAll can restore it; a second call while
+        // muted keeps the saved volume.
+        if (AudioListener.volume > 0) volume = AudioListener.volume;
         AudioListener.volume =0;
     }
     public void UnmuteAll()

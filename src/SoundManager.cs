@@ -240,13 +240,12 @@ private void CaptureVolumeSettings()
         foreach (SoundAssets sound in sounds)
         {
             if(sound.audioType == AudioType.MUSIC){
-                // Music and effects include the commentary attenuation; commentary itself is never
-                // damped.
+                // Every type includes the commentary attenuation, which RestoreSound divides out.
                 sound.source.volume = (originalSoundLevels[sound.name] * musicVolume) * attinuation;  
             }else if(sound.audioType == AudioType.SOUNDEFFECT){
                 sound.source.volume = (originalSoundLevels[sound.name] * soundEffectsVolume) * attinuation; 
             }else if(sound.audioType == AudioType.COMMENTARY){
-                sound.source.volume = (originalSoundLevels[sound.name] * commentaryVolume);  
+                sound.source.volume = (originalSoundLevels[sound.name] * commentaryVolume) * attinuation;  
             }else if(sound.audioType == AudioType.LOCAL){
                 sound.source.volume = (originalSoundLevels[sound.name] * soundEffectsVolume) * attinuation; 
             }
@@ -331,8 +330,7 @@ private void CaptureVolumeSettings()
                 PlaySoundEffectTrack(s);
             }else if(s.audioType == AudioType.LOCAL)
             {
-                // Local sounds ignore the commentary attenuation when played.
-                s.source.volume = (originalSoundLevels[s.name] * soundEffectsVolume);
+                s.source.volume = (originalSoundLevels[s.name] * soundEffectsVolume) * attinuation;
                 s.source.Play();
             }
             
@@ -363,7 +361,7 @@ private void CaptureVolumeSettings()
                 print("SoundAssets " + index + " Not Found!");
                 return;
             }
-            float volume = originalSoundLevels[s.name] * commentaryVolume;
+            float volume = originalSoundLevels[s.name] * commentaryVolume * attinuation;
             s.source.volume = volume;
             // Only one commentary plays at a time; a request during another, or at zero volume, is
             // dropped rather than queued.
@@ -403,8 +401,8 @@ private void CaptureVolumeSettings()
         attinuation = commentaryDampenFactor;
         foreach (SoundAssets sound in sounds)
         {
-            // Multiplies current volumes, so a volume change during commentary is later divided
-            // back by the same factor.
+            // Multiplies current volumes; a volume set during commentary includes the same factor,
+            // so RestoreSound divides every source back to its level.
             sound.source.volume = sound.source.volume * attinuation;
         }
     }
@@ -434,7 +432,7 @@ private void CaptureVolumeSettings()
             return;
         }
 
-        float volume = originalSoundLevels[soundSource.name] * soundEffectsVolume;
+        float volume = originalSoundLevels[soundSource.name] * soundEffectsVolume * attinuation;
         currentPlayList[soundSource.name] = true;
 
         StartCoroutine(PlayEffect(soundSource, volume));

@@ -70,7 +70,7 @@ public class ThrowingIndicator : MonoBehaviour
             apexHeight = tossHeight;
         }
 
-        bool isActive = GSM.playerState.weapon != null &&
+        bool isActive = crosshair != null && GSM.playerState.weapon != null &&
                                  GSM.playerState.weapon.IsWeaponSelected(WeaponType.NoiseMaker) &&
                                  weaponController.isPreLob;
         if (isActive)

@@ -51,6 +51,7 @@ public class WeaponController : MonoBehaviour
     public float maxRifleSpreadAngle = 10f;
 
     private bool isContinuousFiring;
+    private Coroutine continuousFiring;
 
 
     private void Start()
@@ -382,7 +383,7 @@ public class WeaponController : MonoBehaviour
                     {
                         FireRifle(rifleMuzzle.transform.position);
                     }
-                    StartCoroutine(StartContinuousFiringWeapon());
+                    continuousFiring = StartCoroutine(StartContinuousFiringWeapon());
                 }
                 break;
 
@@ -415,8 +416,15 @@ public class WeaponController : MonoBehaviour
         }
 
         isContinuousFiring = false;
-        // Only the rifle uses the held attack flag, so other weapons leave it untouched.
-        if (GSM.playerState.weapon.CurrentWeaponType == WeaponType.Rifle)
+        // A firing loop still waiting for its next shot ends here, so pressing again starts one
+        // loop, not a second beside it.
+        if (continuousFiring != null)
+        {
+            StopCoroutine(continuousFiring);
+        }
+        // Only the rifle sets the held attack flag. A switch calls this after the weapon changed,
+        // so the flag itself is checked, not the weapon in hand.
+        if (anim.GetBool("attackRifle"))
         {
             anim.SetBool("attackRifle", false);
         }
@@ -462,7 +470,7 @@ public class WeaponController : MonoBehaviour
         // each wait is 1/fireRate, so 10 gives 0.1 s between shots.
         if (isContinuousFiring)
         {
-            StartCoroutine(StartContinuousFiringWeapon());
+            continuousFiring = StartCoroutine(StartContinuousFiringWeapon());
         }
     }
     #endregion
@@ -527,6 +535,7 @@ public class WeaponController : MonoBehaviour
         GSM.playerState.weapon.onWeaponSelected -= OnWeaponSelected;
         GSM.playerState.onPlayerStateInitialized -= OnPlayerStateInitialized;
         GSM.settings.onAvatarSelected -= OnAvatarSelected;
+        GSM.onWinGame -= OnWinGame;
 
         health.onActionDamage -= DamagePlayerHandler;
         health.onActionDie -= KillPlayerHandler;

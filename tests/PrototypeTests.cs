@@ -185,6 +185,12 @@ public class PrototypeTests
         Assert.False(bulb.enabled);
         Seconds(0.2f);
         Assert.True(bulb.enabled);
+
+        bulb.GetComponentInParent<BlinkingLight>().blinkInterval2 = 0;
+        Seconds(1.4f);
+        Assert.True(bulb.enabled);
+        Seconds(1);
+        Assert.False(bulb.enabled);
     }
 
     [Fact]

@@ -152,6 +152,20 @@ public class WeaponTests
         Assert.InRange(60 - left, 9, 12);
         Seconds(1);
         Assert.Equal(left, Inventory.GetAmmo(WeaponType.Rifle));
+
+        // Pressing again within one shot's interval keeps the rifle's rate, and switching weapons
+        // while firing ends its attack animation.
+        Mouse.current.leftButton.Press();
+        Frames();
+        Mouse.current.leftButton.Release();
+        Frames();
+        Mouse.current.leftButton.Press();
+        Seconds(1);
+        Assert.InRange(left - Inventory.GetAmmo(WeaponType.Rifle), 10, 13);
+        Tap(Key.Digit1);
+        Mouse.current.leftButton.Release();
+        Frames();
+        Assert.False(GameObject.FindObjectOfType<WeaponController>().GetComponent<Animator>().GetBool("attackRifle"));
     }
 
     [Fact]

@@ -193,6 +193,7 @@ namespace UnityEngine
             var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
             return Engine.StartCoroutine(this, routine, methodName);
         }
+        public void StopCoroutine(Coroutine routine) => Engine.coroutines.Remove(routine);
         public static void print(object message) => Debug.Log(message);
     }
 
