@@ -278,7 +278,7 @@ public class Boss3Controller : MonoBehaviour
 
     public void TransitionToZombie()//this method should be called by the civ boss
     {
-        currentState = allStates["transition"];
+        currentState = allStates["globalTransition"];
         currentState.EnterState();
     }
 
@@ -483,8 +483,8 @@ public class Boss3Controller : MonoBehaviour
     {
         ParticleSystem newParticle = Instantiate(hitParticle, transform.position + new Vector3(0, 2f, 0), Quaternion.identity);
         newParticle.Play();
-        // This removes the ParticleSystem component after 3 s, not its GameObject.
-        Destroy(newParticle, 3.0f);
+        // This removes the particle's GameObject after 3 s.
+        Destroy(newParticle.gameObject, 3.0f);
     }
 
     public void PlayDeathParticle()
@@ -492,8 +492,8 @@ public class Boss3Controller : MonoBehaviour
         // Spawns 1.5 up plus one transform.up above, and 2 units in front of the boss.
         ParticleSystem newParticle = Instantiate(dieParticle, transform.position + new Vector3(0, 1.5f, 0) + 2 * transform.forward + transform.up, Quaternion.identity);
         newParticle.Play();
-        // This removes the ParticleSystem component after 5 s, not its GameObject.
-        Destroy(newParticle, 5.0f);
+        // This removes the particle's GameObject after 5 s.
+        Destroy(newParticle.gameObject, 5.0f);
     }
 
     public float GetHealth()

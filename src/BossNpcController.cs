@@ -69,8 +69,8 @@ public class BossNpcController : MonoBehaviour
     private DateTime lastHitEvent;
     #endregion
 
-    protected SoundEffect ZombieBigDie = SoundEffect.ZombieNoiseMaker;
-    protected SoundEffect ZombieTakesHit = SoundEffect.ZombieBigDie;
+    protected SoundEffect ZombieBigDie = SoundEffect.ZombieBigDie;
+    protected SoundEffect ZombieTakesHit = SoundEffect.ZombieGetHit;
 
     public bool isAggitated { get; set; }
     public bool gameOver;
@@ -329,7 +329,7 @@ public class BossNpcController : MonoBehaviour
 
     public void TransitionToZombie()
     {
-        currentState = this.allStates["transition"];
+        currentState = this.allStates["globalTransition"];
         currentState.EnterState();
     }
 

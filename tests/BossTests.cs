@@ -18,6 +18,13 @@ public class BossTests
         Assert.IsType<BossAI.Idle>(boss.currentState);
         Player.position = boss.transform.position + new Vector3(0, 0, -4);
         Until(() => boss.currentState is BossAI.Chase, 2);
+        // The chase re-aims at its target only once per targetResetTime.
+        var agent = boss.GetComponent<UnityEngine.AI.NavMeshAgent>();
+        Until(() => Vector3.Distance(agent.destination, Player.position) < 0.01f, 4);
+        var target = agent.destination;
+        Player.position += new Vector3(0.5f, 0, 0);
+        Frames(3);
+        Assert.Equal(target, agent.destination);
         Until(() => boss.currentState is BossAI.Attack && boss.isAttacking, 3);
         Until(() => GSM.playerState.health.currentHealth == 190, 2);
 
@@ -30,6 +37,8 @@ public class BossTests
         boss.GetComponent<Health>().Damage(200);
         Assert.IsType<BossAI.Die>(boss.currentState);
         Until(() => UI.sceneOver1.activeSelf, 4);
+        boss.TransitionToZombie();
+        Assert.IsType<BossAI.GlobalTransition>(boss.currentState);
     }
 
     [Fact]
@@ -80,6 +89,19 @@ public class BossTests
         Until(() => boss.currentState is Boss3AI.Attack && boss.isAttacking, 3);
         Until(() => GSM.playerState.health.currentHealth < before, 2);
         Until(() => boss.currentState is Boss3AI.Evade, 2);
+
+        // A fire breath a minute ago is past a ten-second cooldown. Then it flees to the point
+        // farthest from the player: 9 m on along the player's aim.
+        boss.rangedCooldownTime = 10;
+        boss.lastRangedAttackTime = System.DateTime.Now.AddSeconds(-61);
+        Player.position = boss.transform.position + new Vector3(-4, 0, 0);
+        Aim(boss.transform.position);
+        Until(() => boss.currentState is Boss3AI.RangedAttack, 3);
+        Until(() => boss.currentState is Boss3AI.Evade, 2);
+        Frames();
+        Assert.Equal(13, Vector3.Distance(boss.GetComponent<UnityEngine.AI.NavMeshAgent>().destination, Player.position), 1);
+        boss.TransitionToZombie();
+        Assert.IsType<Boss3AI.GlobalTransition>(boss.currentState);
     }
 
     [Fact]

@@ -85,9 +85,8 @@ namespace CalviVex.EnemyBoss3AI
 				this.NPC.transform.LookAt(closestFriendly.transform);
 				BeginAttack();
 			}
-			// Not an else: if the player is also in range, the boss turns to the player and
-			// BeginAttack runs again.
-			if (distanceToPlayer <= this.minAttackDistance)
+			// The closer human is attacked first; otherwise the player, when in range.
+			else if (distanceToPlayer <= this.minAttackDistance)
 			{
 				this.NPC.transform.LookAt(player);
 				BeginAttack();
@@ -118,7 +117,7 @@ namespace CalviVex.EnemyBoss3AI
 			}
 			if (distanceToClosestFriendly < this.NPC.minRangedAttackDistance)
 			{
-				if ((DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+				if ((DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 				{
 					return rangedAttack;
 				}
@@ -127,16 +126,15 @@ namespace CalviVex.EnemyBoss3AI
 			if (distanceToClosestFriendly < this.minAttackDistance)
 			{
 				this.NPC.transform.LookAt(closestFriendly.transform);
-				// This path always calls StartAttack, whatever attack type SelectAttack picked.
 				SelectAttack();
-				NPC.StartAttack();
+				BeginAttack();
 				return NPC.currentState;
 			}
 
 			float distanceToPlayer = Vector3.Distance(player.position, NPC.transform.position);
 			if (distanceToPlayer < this.NPC.minRangedAttackDistance)
 			{
-				if ((DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+				if ((DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 				{
 					return rangedAttack;
 				}
@@ -151,7 +149,7 @@ namespace CalviVex.EnemyBoss3AI
 
 			if (distanceToPlayer < this.NPC.minRangedAttackDistance)
 			{
-				if ((DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+				if ((DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 				{
 					return rangedAttack;
 				}
@@ -190,8 +188,7 @@ namespace CalviVex.EnemyBoss3AI
 			else if (chance == 2)
 			{
 				this.attackType = 2;
-				// Types 1 and 2 share the attack-2 range.
-				this.minAttackDistance = NPC.minAttack2Distance;
+				this.minAttackDistance = NPC.minAttack3Distance;
 			}
 
 		}

@@ -59,14 +59,12 @@ namespace CalviVex.EnemyBoss3AI
 		}
 		public override State UpdateState()
 		{
-			// TimeSpan.Seconds is only the seconds component (0 to 59), so after 61 seconds it
-			// reads 1; TotalSeconds would be the full span.
-			if ((DateTime.Now - this.timeSinceLastTargetSet).Seconds > this.NPC.targetResetTime)
+			if ((DateTime.Now - this.timeSinceLastTargetSet).TotalSeconds > this.NPC.targetResetTime)
 			{
 				float distanceToPlayer = Vector3.Distance(player.position, NPC.transform.position);
 				if (distanceToPlayer < this.NPC.minRangedAttackDistance)
 				{
-					if ((DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+					if ((DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 					{
 						return rangedAttack;
 					}
@@ -97,7 +95,7 @@ namespace CalviVex.EnemyBoss3AI
 
 				if (distanceToClosestFriendly < this.NPC.minRangedAttackDistance)
 				{
-					if ((DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+					if ((DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 					{
 						return rangedAttack;
 					}

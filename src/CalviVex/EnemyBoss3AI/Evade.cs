@@ -81,7 +81,7 @@ namespace CalviVex.EnemyBoss3AI
 
 			if (distanceToClosestFriendly < this.NPC.minRangedAttackDistance)
 			{
-				if ((DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+				if ((DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 				{
 					return rangedAttack;
 				}
@@ -95,7 +95,7 @@ namespace CalviVex.EnemyBoss3AI
 			float distanceToPlayer = Vector3.Distance(player.position, NPC.transform.position);
 			if (distanceToPlayer < this.minRangedAttackDistance)
 			{
-				if ((DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+				if ((DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 				{
 					return rangedAttack;
 				}
@@ -112,7 +112,7 @@ namespace CalviVex.EnemyBoss3AI
 				return wander;
 			}
 			// A new flee point is chosen each second or as soon as the current one is reached.
-			if ((DateTime.Now - this.lastMove).Seconds > 1 || this.HasArrived())
+			if ((DateTime.Now - this.lastMove).TotalSeconds > 1 || this.HasArrived())
 			{
 				NPC.GoTo(this.FindFleePoint());
 				NPC.StartRunning();
@@ -138,8 +138,8 @@ namespace CalviVex.EnemyBoss3AI
 
 		/// <summary>
 		/// Tests points 1 to 9 units out along eight directions from the player's facing, keeps
-		/// navigable ones inside a room, and returns the candidate chosen by the loop below, or the
-		/// boss's own position.
+		/// navigable ones inside a room, and returns the one farthest from the player, or the boss's
+		/// own position.
 		/// </summary>
 		private Vector3 FindFleePoint()
 		{
@@ -159,7 +159,7 @@ namespace CalviVex.EnemyBoss3AI
 				points.Add(npcPosition+((NPC.GSM.playerState.playerTransform.forward - NPC.GSM.playerState.playerTransform.right).normalized*index));
 				points.Add(npcPosition+((NPC.GSM.playerState.playerTransform.forward + NPC.GSM.playerState.playerTransform.right).normalized*index));
 				points.Add(npcPosition-(NPC.GSM.playerState.playerTransform.forward.normalized*index));
-				points.Add(npcPosition-((NPC.GSM.playerState.playerTransform.forward-NPC.GSM.playerState.playerTransform.right)*index));
+				points.Add(npcPosition-((NPC.GSM.playerState.playerTransform.forward-NPC.GSM.playerState.playerTransform.right).normalized*index));
 				points.Add(npcPosition-((NPC.GSM.playerState.playerTransform.forward + NPC.GSM.playerState.playerTransform.right).normalized*index));
 				
 			}
@@ -210,7 +210,7 @@ namespace CalviVex.EnemyBoss3AI
 				{
 					if (Vector3.Distance(playerPosition, p) > maxDistance)
 					{
-						maxDistance = Vector3.Distance(NPC.transform.position, p);
+						maxDistance = Vector3.Distance(playerPosition, p);
 						fleePoint = p;
 					}
 				}

@@ -52,9 +52,8 @@ namespace CalviVex.EnemyBoss3AI
 				this.NPC.transform.LookAt(closestFriendly.transform);
 				NPC.StartAttack4();
 			}
-			// Not an else: with both in range, StartAttack4 is called twice, ending facing the
-			// player.
-			if (distanceToPlayer < NPC.minRangedAttackDistance)
+			// A human within melee range is breathed on first; otherwise the player, when in range.
+			else if (distanceToPlayer < NPC.minRangedAttackDistance)
 			{
 				this.NPC.transform.LookAt(NPC.GSM.playerState.playerTransform);
 				NPC.StartAttack4();
@@ -87,7 +86,7 @@ namespace CalviVex.EnemyBoss3AI
 
 			if (distanceToClosestFriendly < NPC.minRangedAttackDistance)
 			{
-				if ((System.DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+				if ((System.DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 				{
 					this.NPC.transform.LookAt(closestFriendly.transform);
 					NPC.StartAttack4();
@@ -96,7 +95,7 @@ namespace CalviVex.EnemyBoss3AI
 
 			if (Vector3.Distance(NPC.GSM.playerState.playerTransform.position, NPC.transform.position) < NPC.minRangedAttackDistance)
 			{
-				if ((System.DateTime.Now - this.NPC.lastRangedAttackTime).Seconds  > this.NPC.rangedCooldownTime)
+				if ((System.DateTime.Now - this.NPC.lastRangedAttackTime).TotalSeconds  > this.NPC.rangedCooldownTime)
 				{
 					this.NPC.transform.LookAt(NPC.GSM.playerState.playerTransform);
 					NPC.StartAttack4();

@@ -39,7 +39,7 @@ namespace CalviVex.EnemyBoss3AI
 			{
 				return chase;
 			}
-			if ((DateTime.Now - lastStateChangeTime).Seconds >= NPC.secondsBetweenWanderStateChanges)
+			if ((DateTime.Now - lastStateChangeTime).TotalSeconds >= NPC.secondsBetweenWanderStateChanges)
 			{
 				float step = NPC.travelDistanceBetweenStateChanges;
 				Vector3 destination = FindAlternativeDestination(step);

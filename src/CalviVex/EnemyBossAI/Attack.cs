@@ -223,8 +223,8 @@ namespace CalviVex.EnemyBossAI
         }
 
         /// <summary>
-        /// Maps attackType to a trigger. BOSS1 always uses the basic attack, and attacks 2 and 3
-        /// only fire for BOSS2.
+        /// Maps attackType to a trigger. BOSS1 always uses the basic attack, attack 2 only fires for
+        /// BOSS2, and attack 3 for BOSS2 and BOSS3.
         /// </summary>
         public void BeginAttack()
         {
@@ -242,7 +242,7 @@ namespace CalviVex.EnemyBossAI
             }
             else if (attackType == (int)Boss2Attack.Attack3)
             {
-                if (bossType == (int)Boss.Type.BOSS2)
+                if (bossType == (int)Boss.Type.BOSS2 || bossType == (int)Boss.Type.BOSS3)
                 {
                     Boss2Controller localNPC = (Boss2Controller)NPC;
                     localNPC.StartAttack3();

@@ -69,7 +69,7 @@ namespace CalviVex.EnemyBossAI
 
         public override State UpdateState()
         {
-            if ((DateTime.Now - timeSinceLastTargetSet).Seconds > NPC.targetResetTime)
+            if ((DateTime.Now - timeSinceLastTargetSet).TotalSeconds > NPC.targetResetTime)
             {
                 // Must run before the distance check because it sets the minAttackDistance used
                 // there.
@@ -123,6 +123,7 @@ namespace CalviVex.EnemyBossAI
                 
                 if (currentTarget != null)
                 {
+                    timeSinceLastTargetSet = DateTime.Now;
                     NPC.GoTo(currentTarget.transform.position);
                     NPC.StartRunning();
                     return NPC.currentState;

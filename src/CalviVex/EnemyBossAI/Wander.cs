@@ -49,7 +49,7 @@ namespace CalviVex.EnemyBossAI
                 return chase;
             }
 
-            if ((DateTime.Now - lastStateChangeTime).Seconds >= NPC.secondsBetweenWanderStateChanges)
+            if ((DateTime.Now - lastStateChangeTime).TotalSeconds >= NPC.secondsBetweenWanderStateChanges)
             {
                 destination = FindAlternativeDestination();
                 float step = NPC.travelDistanceBetweenStateChanges;
@@ -96,7 +96,7 @@ namespace CalviVex.EnemyBossAI
                 spots.Add(checkSpot + (forward - right).normalized * step);
                 spots.Add(checkSpot + (forward + right).normalized * step);
                 spots.Add(checkSpot - forward.normalized * step);
-                spots.Add(checkSpot - (forward - right) * step);
+                spots.Add(checkSpot - (forward - right).normalized * step);
                 spots.Add(checkSpot - (forward + right).normalized * step);
             }
 
