@@ -196,9 +196,8 @@ public class FriendlyNpcController : MonoBehaviour
         //Above 90% health -> Full Skin
         if (percentH > .9f)
         {
-            // Only a 5% step toward the target is applied per call, but currentSkinColor jumps
-            // straight to the target, so the next blend starts from the full target tone.
-            skin.materials[friendlyVarient].color = Color.Lerp(currentSkinColor, skinTones[0], .05f);
+            // Each band shows its tone at once, and currentSkinColor records it.
+            skin.materials[friendlyVarient].color = skinTones[0];
             currentSkinColor = skinTones[0];
             greenFumes.Stop();
 
@@ -207,7 +206,7 @@ public class FriendlyNpcController : MonoBehaviour
         //Above 80% health -> 80% Skin
         else if (percentH > .8f)
         {
-            skin.materials[friendlyVarient].color = Color.Lerp(currentSkinColor, skinTones[1], .05f);
+            skin.materials[friendlyVarient].color = skinTones[1];
             currentSkinColor = skinTones[1];
             greenFumes.Stop();
         }
@@ -215,7 +214,7 @@ public class FriendlyNpcController : MonoBehaviour
         //Above 60% Health -> 60% Skin
         else if (percentH > .6f)
         {
-            skin.materials[friendlyVarient].color = Color.Lerp(currentSkinColor, skinTones[2], .05f);
+            skin.materials[friendlyVarient].color = skinTones[2];
             currentSkinColor = skinTones[2];
             greenFumes.Stop();
         }
@@ -223,7 +222,7 @@ public class FriendlyNpcController : MonoBehaviour
         //Above 40% Health -> 40% Skin
         else if (percentH > .4f)
         {
-            skin.materials[friendlyVarient].color = Color.Lerp(currentSkinColor, skinTones[3], .05f);
+            skin.materials[friendlyVarient].color = skinTones[3];
             currentSkinColor = skinTones[3];
             greenFumes.Stop();
         }
@@ -233,7 +232,7 @@ public class FriendlyNpcController : MonoBehaviour
         {
             // Fumes start once health is at or below 40% and stop again if healing lifts it back
             // above that.
-            skin.materials[friendlyVarient].color = Color.Lerp(currentSkinColor, skinTones[4], .05f);
+            skin.materials[friendlyVarient].color = skinTones[4];
             currentSkinColor = skinTones[4];
             greenFumes.Play();
         }
@@ -242,7 +241,7 @@ public class FriendlyNpcController : MonoBehaviour
         // Otherwise -> Full Zombie
         else
         {
-            skin.materials[friendlyVarient].color = Color.Lerp(currentSkinColor, skinTones[5], .05f);
+            skin.materials[friendlyVarient].color = skinTones[5];
             currentSkinColor = skinTones[5];
             greenFumes.Play();
         }
@@ -612,7 +611,7 @@ public class FriendlyNpcController : MonoBehaviour
         // Each spawned zombie gets a fresh GUID so the save system does not confuse it with
         // another entity.
         myZombie.GetComponent<SaveableEntity>().SetUniqueIdentifier(Guid.NewGuid().ToString());
-        myZombie.transform.LookAt(this.transform.forward);
+        myZombie.transform.LookAt(this.transform.position + this.transform.forward);
 
         // hide the friendlyNPC's mesh content
         friendlyMesh.SetActive(false);
@@ -749,8 +748,13 @@ public class FriendlyNpcController : MonoBehaviour
         health.onActionDie -= myDieListener;
         health.onActionHeal -= myHealListener;
 
-        // GSM is null if Start never ran, so unsubscribing is skipped in that case.
+        // GSM and LSM are null if Start never ran, so unsubscribing is skipped in that case.
         if (GSM != null)
             GSM.onWinGame -= myWinGameListener;
+        if (LSM != null)
+        {
+            LSM.roomManager.onActivateOccupant -= myOccupantActivateListener;
+            LSM.attacker.onHumanFleeSource -= myHumanFleeSourceListener;
+        }
     }
 }

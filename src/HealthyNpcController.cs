@@ -243,26 +243,27 @@ public class HealthyNpcController : MonoBehaviour
         {
             if (forward.distance > 7f)
             {
-                TurnCharacter(5);
+                TurnCharacter(-5);
             }
             else
             {
-                TurnCharacter(10);
+                TurnCharacter(-10);
             }
             lastTurn = System.DateTime.Now;
         }
         else if (pointForwardR)
         {
             //Hanlde if collison on either side
-            bool pointRight = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), -transform.right, out pointR, 5f, layerMask);
+            bool pointRight = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), transform.right, out pointR, 5f, layerMask);
             if (pointRight)
             {
                 if (pointR.distance < 3f)
                 {
-                    // Turn, step, turn back: sidesteps while keeping the heading.
-                    TurnCharacter(10);
-                    agent.Move(transform.forward * walkVelocity * Time.deltaTime);
+                    // Turn, step, turn back: sidesteps away from the obstacle while keeping the
+                    // heading.
                     TurnCharacter(-10);
+                    agent.Move(transform.forward * walkVelocity * Time.deltaTime);
+                    TurnCharacter(10);
                 }
                 else
                 {
@@ -272,14 +273,14 @@ public class HealthyNpcController : MonoBehaviour
         }
         else if (pointForwardL)
         {
-            bool pointLeft = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), transform.right, out pointL, 5f, layerMask);
+            bool pointLeft = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), -transform.right, out pointL, 5f, layerMask);
             if (pointLeft)
             {
                 if (pointL.distance < 3f)
                 {
-                    TurnCharacter(-10);
-                    agent.Move(transform.forward * walkVelocity * Time.deltaTime);
                     TurnCharacter(10);
+                    agent.Move(transform.forward * walkVelocity * Time.deltaTime);
+                    TurnCharacter(-10);
                 }
                 else
                 {
@@ -425,11 +426,11 @@ public class HealthyNpcController : MonoBehaviour
     }
 
     /// <summary>
-    /// Slerps toward a yaw; rotation.y is a quaternion part, not degrees.
+    /// Slerps toward the current yaw turned by the given degrees.
     /// </summary>
     private void TurnRandom(int rotation)
     {
-        Quaternion newRotation = Quaternion.Euler(0, transform.rotation.y + rotation, 0);
+        Quaternion newRotation = Quaternion.Euler(0, rotation, 0) * transform.rotation;
         // With rotateVelocity 2000 the factor passes 1 at normal frame rates, so the turn is
         // almost instant.
         transform.rotation = Quaternion.Slerp(transform.rotation, newRotation, rotateVelocity * Time.deltaTime);
@@ -452,7 +453,7 @@ public class HealthyNpcController : MonoBehaviour
             } else if(action > 50)
             {
                 //Turn
-                float changeTo = transform.rotation.y + Random.Range(-180, 180);
+                float changeTo = Random.Range(-180, 180);
                 TurnRandom((int)changeTo);
             }
             
@@ -475,7 +476,7 @@ public class HealthyNpcController : MonoBehaviour
         }
 
         //only evade once a second when near an enemy
-        if ((System.DateTime.Now - lastEvade).Seconds > 0)
+        if ((System.DateTime.Now - lastEvade).TotalSeconds >= 1)
         {
             int layerMask = LayerMask.GetMask("Zombie");
             Collider[] enemies = Physics.OverlapSphere(transform.position, 5, layerMask);
@@ -492,9 +493,8 @@ public class HealthyNpcController : MonoBehaviour
                 }
                 else
                 {
-                    // Looks along the flee point's position treated as a direction, not along the
-                    // path to it.
-                    transform.rotation = Quaternion.LookRotation(fleePoint);
+                    // Looks from here toward the flee point.
+                    transform.rotation = Quaternion.LookRotation(fleePoint - transform.position);
                     currentAnimatorState = AnimatorState.Run;
                     agent.Move(transform.forward * runVelocity * Time.deltaTime);
                 }

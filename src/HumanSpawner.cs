@@ -96,9 +96,9 @@ public class HumanSpawner : MonoBehaviour
         // Gives 0–9, so beginWanderPoints needs at least 10 entries.
         var beginWanderPoint = Random.Range(0, 10);
         agent.GetComponent<FriendlyNpcController>().SpawnHandler(beginWanderPoints[beginWanderPoint].transform.position, 1);
-        // Removes a percentage of current health, using the tier values in force when the
-        // coroutine resumes. Example: 100 health and a roll of 60 leaves 40. The max is never
-        // rolled, and min == max == 100 removes all health.
-        agent.GetComponent<Health>().Damage(agent.GetComponent<Health>().currentHealth * Random.Range(startingHealthMin, startingHealthMax) / 100);
+        // Leaves a percentage of current health, rolled from the tier's starting health in force
+        // when the coroutine resumes. Example: 100 health and a roll of 60 leaves 60. The max is
+        // never rolled, and min == max == 100 keeps all health.
+        agent.GetComponent<Health>().Damage(agent.GetComponent<Health>().currentHealth * (100 - Random.Range(startingHealthMin, startingHealthMax)) / 100);
     }
 }

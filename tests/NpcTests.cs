@@ -110,6 +110,12 @@ public class NpcTests
         Assert.IsType<Friendly.Flee>(human.currentState);
         Seconds(1);
         Assert.True(Vector3.Distance(human.transform.position, zombie.position) > 5);
+        // A zombie near the point it reaches keeps it fleeing, on to a new point.
+        var agent = human.GetComponent<UnityEngine.AI.NavMeshAgent>();
+        var first = agent.destination;
+        zombie.position = first + new Vector3(3, 0, 0);
+        Until(() => agent.destination != first || !(human.currentState is Friendly.Flee), 3);
+        Assert.IsType<Friendly.Flee>(human.currentState);
         Until(() => human.ReachedDestination(), 3);
     }
 
@@ -125,7 +131,7 @@ public class NpcTests
         Frames();
         Assert.IsType<Friendly.Flee>(human.currentState);
         human.GetComponent<Health>().Heal(45);
-        Assert.Equal(Color.Lerp(new Color(.34509805f, .7529412f, .3254902f, 1f), Color.white, .05f), skin.color);
+        Assert.Equal(Color.white, skin.color);
 
         var at = human.transform.position;
         human.GetComponent<Health>().Damage(100);
@@ -147,12 +153,23 @@ public class NpcTests
         Seconds(1);
         Assert.Equal(HealthyNpcController.CharacterState.Normal, civilian.currentCharacterState);
         Assert.True(Vector3.Distance(start, civilian.transform.position) > 0.5f);
+        // A wall ahead and to the right turns it left.
+        civilian.transform.rotation = Quaternion.identity;
+        var wall = new GameObject("Wall") { layer = LayerMask.NameToLayer("Environment") };
+        wall.AddComponent<BoxCollider>().size = new Vector3(3, 2, 1);
+        wall.transform.position = civilian.transform.position + new Vector3(1.3f, 0.5f, 5);
+        Frames();
+        Assert.True(civilian.transform.forward.x < 0);
+        GameObject.Destroy(wall);
 
         Find<Transform>("Zombie1").position = civilian.transform.position + new Vector3(4, 0, 0);
         Frames(3);
         Assert.Equal(HealthyNpcController.CharacterState.Scared, civilian.currentCharacterState);
         RealSeconds(2);
         Assert.Equal((0, 3), (civilian.transform.position.y, Rooms.GetHumanNPCCount()));
+        // It faces the flee point, which lies along an axis from where it picked it.
+        var facing = civilian.transform.forward;
+        Assert.True(System.Math.Abs(facing.x) > 0.999f || System.Math.Abs(facing.z) > 0.999f);
 
         civilian.GetComponent<Health>().Damage(100);
         Assert.Equal(HealthyNpcController.CharacterState.Dead, civilian.currentCharacterState);
@@ -172,7 +189,7 @@ public class NpcTests
         Seconds(0.5f);
         var spawned = GameObject.FindObjectsOfType<FriendlyNpcController>().Where(h => h.name.EndsWith("(Clone)")).ToList();
         Assert.Equal(2, spawned.Count);
-        Assert.All(spawned, h => Assert.InRange(h.GetCurrentHealth(), 1, 20));
+        Assert.All(spawned, h => Assert.InRange(h.GetCurrentHealth(), 80, 99));
         Assert.Equal(before + 2, Rooms.GetHumanNPCCount());
     }
 }

@@ -27,8 +27,7 @@ namespace CalviVex.FriendlyAI
 
         public override State UpdateState()
         {
-            // Uses the TimeSpan.Seconds part, so attractorTime values of 59 or more never expire.
-            if((DateTime.Now - beginAttract).Seconds > NPC.attractorTime)
+            if((DateTime.Now - beginAttract).TotalSeconds > NPC.attractorTime)
             {
                 return NPC.allStates["wander"];
             }

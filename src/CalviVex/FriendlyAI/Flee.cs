@@ -24,13 +24,13 @@ namespace CalviVex.FriendlyAI
             this.NPC = npc;
             RSM = NPC.LSM.roomManager;
             wander = NPC.allStates["wander"];
-            // The room list is captured once at Init, so it reflects the rooms around the spawn
-            // position, not where the civilian has since moved.
             rooms = RSM.GetMyRoomsAndNeighbors(NPC.gameObject);
         }
 
         public override void EnterState()
         {
+            // The rooms are taken again on each flee, from where the civilian now is.
+            rooms = RSM.GetMyRoomsAndNeighbors(NPC.gameObject);
 
             destination = FindFleePoint();
             // Moves are skipped when the flee point is within 1 unit, which includes FindFleePoint
@@ -63,9 +63,9 @@ namespace CalviVex.FriendlyAI
                         dist = d;
                     }
                 }
-                // Returns to wander when the nearest zombie is closer than minFleeDistance, and
+                // Returns to wander when the nearest zombie is farther than minFleeDistance, and
                 // also when no zombie is left.
-                if(dist < NPC.minFleeDistance)
+                if(dist > NPC.minFleeDistance)
                 {
                     return wander;
                 }
@@ -132,9 +132,7 @@ namespace CalviVex.FriendlyAI
             points.Add(center + (NPC.transform.forward - NPC.transform.right).normalized * NPC.minFleeTravelDistance);
             points.Add(center + (NPC.transform.forward + NPC.transform.right).normalized * NPC.minFleeTravelDistance);
             points.Add(center - NPC.transform.forward.normalized * NPC.minFleeTravelDistance);
-            // This back diagonal is not normalized, so it lands about 1.41 times farther out than
-            // the others.
-            points.Add(center - (NPC.transform.forward - NPC.transform.right) * NPC.minFleeTravelDistance);
+            points.Add(center - (NPC.transform.forward - NPC.transform.right).normalized * NPC.minFleeTravelDistance);
             points.Add(center - (NPC.transform.forward + NPC.transform.right).normalized * NPC.minFleeTravelDistance);
 
             foreach(Vector3 point in points)

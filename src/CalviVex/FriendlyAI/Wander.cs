@@ -61,9 +61,7 @@ namespace CalviVex.FriendlyAI
 
 
 
-            // TimeSpan.Seconds is only the seconds part (0 to 59), so an interval of 60 or more is
-            // never reached, and 61 elapsed seconds reads as 1.
-            if ((DateTime.Now - lastStateChangeTime).Seconds >= NPC.secondsBetweenWanderStateChanges)
+            if ((DateTime.Now - lastStateChangeTime).TotalSeconds >= NPC.secondsBetweenWanderStateChanges)
             {
                 NPC.StopMovement();
                 // Integer Range(1, 100) gives 1 to 99. With chanceTurn 30 and chanceStraight 50,
@@ -173,7 +171,7 @@ namespace CalviVex.FriendlyAI
                 points.Add(center + (NPC.transform.forward - NPC.transform.right).normalized * NPC.travelDistanceBetweenStateChanges);
                 points.Add(center + (NPC.transform.forward + NPC.transform.right).normalized * NPC.travelDistanceBetweenStateChanges);
                 points.Add(center - NPC.transform.forward.normalized * NPC.travelDistanceBetweenStateChanges);
-                points.Add(center - (NPC.transform.forward - NPC.transform.right) * NPC.travelDistanceBetweenStateChanges);
+                points.Add(center - (NPC.transform.forward - NPC.transform.right).normalized * NPC.travelDistanceBetweenStateChanges);
                 points.Add(center - (NPC.transform.forward + NPC.transform.right).normalized * NPC.travelDistanceBetweenStateChanges);
 
             }
@@ -191,7 +189,7 @@ namespace CalviVex.FriendlyAI
             }
             else
             {
-                return center;
+                return NPC.transform.position;
             }
         }
 
