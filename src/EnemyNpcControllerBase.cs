@@ -197,8 +197,8 @@ public class EnemyNpcControllerBase : MonoBehaviour
   void myWinGameListener()
   {
     // The current state is exited before the agent null check, so it is left even when this method
-    // returns early.
-    currentState.ExitState();
+    // returns early. A zombie put straight into its dead pose never had states.
+    currentState?.ExitState();
     if (agent == null)
       return;
     if (agent.enabled)
@@ -694,5 +694,6 @@ public class EnemyNpcControllerBase : MonoBehaviour
   {
     health.onActionDamage -= HitListener;
     health.onActionDie -= DieListener;
+    SceneManager.sceneLoaded -= onSceneChange;
   }
 }

@@ -79,6 +79,9 @@ public class NpcTests
         Frames();
         Assert.IsType<EatPlayer>(zombie.currentState);
         Until(() => zombie.GetComponent<Animator>().GetBool("Eat"), 5);
+        // A zombie placed with no health lies dead and has no states; the win still goes out.
+        Engine.Build(() => Object.Instantiate(Host.Prefabs.Zombie(2), new Vector3(10, 0, 10), Quaternion.identity).GetComponent<Health>().currentHealth = 0);
+        Frames(2);
 
         GSM.GameWon();
         Seconds(1.5f);

@@ -61,13 +61,15 @@ namespace CalviVex.EnemyAI
             GameObject closestFriendly = null;
             foreach (GameObject friendly in friendlies)
             {
-                // Unlike Chase, there is no null check, so a destroyed civilian still listed by
-                // the room manager throws here.
-                dist = Vector3.Distance(friendly.transform.position, NPC.transform.position);
-                if (dist < distToClosest)
+                // Skips a destroyed civilian still listed by the room manager, as Chase does.
+                if (friendly != null)
                 {
-                    closestFriendly = friendly;
-                    distToClosest = dist;
+                    dist = Vector3.Distance(friendly.transform.position, NPC.transform.position);
+                    if (dist < distToClosest)
+                    {
+                        closestFriendly = friendly;
+                        distToClosest = dist;
+                    }
                 }
             }
             if (distToClosest < NPC.minAttackDistance)
@@ -113,11 +115,14 @@ namespace CalviVex.EnemyAI
             GameObject closestFriendly = null;
             foreach (GameObject friendly in friendlies)
             {
-                dist = Vector3.Distance(friendly.transform.position, NPC.transform.position);
-                if (dist < distToClosest)
+                if (friendly != null)
                 {
-                    closestFriendly = friendly;
-                    distToClosest = dist;
+                    dist = Vector3.Distance(friendly.transform.position, NPC.transform.position);
+                    if (dist < distToClosest)
+                    {
+                        closestFriendly = friendly;
+                        distToClosest = dist;
+                    }
                 }
             }
 

@@ -38,7 +38,7 @@ namespace CalviVex.EnemyAI
                 return die;
             }
 
-            if ((DateTime.Now - beginAttract).Seconds > NPC.attractorTime)
+            if ((DateTime.Now - beginAttract).TotalSeconds > NPC.attractorTime)
             {
                 return NPC.previousState;
             }

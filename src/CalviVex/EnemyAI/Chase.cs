@@ -42,14 +42,14 @@ namespace CalviVex.EnemyAI
             player = NPC.GSM.playerState.playerTransform;
             currentTarget = null;
             // Backdated 2 seconds so the check passes on the first update when targetResetTime is
-            // below 2; with .Seconds a reset time of 59 or more never fires.
+            // below 2.
             this.timeSinceLastTargetSet = DateTime.Now.AddSeconds(-2); //set so timer evaluates on first Update
         }
 
         public override State UpdateState()
         {
 
-            if((DateTime.Now - timeSinceLastTargetSet).Seconds > NPC.targetResetTime)
+            if((DateTime.Now - timeSinceLastTargetSet).TotalSeconds > NPC.targetResetTime)
             {
                 float distToPlayer = Vector3.Distance(player.position, NPC.transform.position);
                 // Attack range is checked before chase range, and the player wins over civilians
@@ -101,6 +101,7 @@ namespace CalviVex.EnemyAI
 
                 if (currentTarget != null)
                 {
+                    timeSinceLastTargetSet = DateTime.Now;
                     NPC.GoTo(currentTarget.transform.position);
                     NPC.StartRunning();
                     return NPC.currentState;

@@ -82,7 +82,7 @@ namespace CalviVex.EnemyAI
             {
                 NPC.StartEating();
 
-                if ((DateTime.Now- timeSinceLastFoodEat).Seconds >= NPC.eatInterval )
+                if ((DateTime.Now- timeSinceLastFoodEat).TotalSeconds >= NPC.eatInterval )
                 {
                     // The eaten object returns a health amount that heals this enemy. The bite
                     // timer is reset only after a bite.

@@ -81,7 +81,7 @@ namespace CalviVex.EnemyAI
 
             spots.Add(currentStart - NPC.transform.forward.normalized * safeDist);
 
-            spots.Add(currentStart - (NPC.transform.forward - NPC.transform.right) * safeDist);
+            spots.Add(currentStart - (NPC.transform.forward - NPC.transform.right).normalized * safeDist);
 
             spots.Add(currentStart - (NPC.transform.forward + NPC.transform.right).normalized * safeDist);
 

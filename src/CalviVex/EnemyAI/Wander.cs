@@ -75,7 +75,7 @@ namespace CalviVex.EnemyAI
                 return chase;
             }
             
-            if ((DateTime.Now - lastStateChangeTime).Seconds >= NPC.secondsBetweenWanderStateChanges)
+            if ((DateTime.Now - lastStateChangeTime).TotalSeconds >= NPC.secondsBetweenWanderStateChanges)
             {
                 destination = FindAlternativeDestination();
 
@@ -129,7 +129,7 @@ namespace CalviVex.EnemyAI
 
                 spots.Add(checkSpot - NPC.transform.forward.normalized * NPC.travelDistanceBetweenStateChanges);
 
-                spots.Add(checkSpot - (NPC.transform.forward - NPC.transform.right) * NPC.travelDistanceBetweenStateChanges);
+                spots.Add(checkSpot - (NPC.transform.forward - NPC.transform.right).normalized * NPC.travelDistanceBetweenStateChanges);
 
                 spots.Add(checkSpot - (NPC.transform.forward + NPC.transform.right).normalized * NPC.travelDistanceBetweenStateChanges);
             }
