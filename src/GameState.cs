@@ -43,7 +43,8 @@ public class GameState : MonoBehaviour
 
         // Death hooks are made only once the player exists, since health is filled in later by
         // PlayerState.
-        GSM.playerState.onPlayerStateInitialized += onPlayerStateInitialized;
+        // PlayerState is found directly, since the manager's own Awake may not have run yet.
+        GSM.GetComponentInChildren<PlayerState>().onPlayerStateInitialized += onPlayerStateInitialized;
         GSM.onFriendliesDead += OnGameOver;
         GSM.onWinGame += OnGameOver;
     }
@@ -132,6 +133,9 @@ public class GameState : MonoBehaviour
 
     void OnDestroy()
     {
+        GSM.GetComponentInChildren<PlayerState>().onPlayerStateInitialized -= onPlayerStateInitialized;
+        GSM.onFriendliesDead -= OnGameOver;
+        GSM.onWinGame -= OnGameOver;
         GSM.playerState.health.onActionDie -= OnPlayerDie;
     }
 

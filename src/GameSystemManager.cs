@@ -85,8 +85,9 @@ public class GameSystemManager : MonoBehaviour, ISaveable
             RSM = FindObjectOfType<RoomManager>();
         }
         
-        // While the count stays at zero, a new check coroutine starts every frame.
-        if (RSM.GetHumanNPCCount() <= 0)
+        // While the count stays at zero, a new check coroutine starts every frame. A scene with no
+        // RoomManager, such as a menu, has no humans to count.
+        if (RSM != null && RSM.GetHumanNPCCount() <= 0)
         {
             StartCoroutine(nameof(CheckDeadFriendlies));
         }
@@ -99,7 +100,7 @@ public class GameSystemManager : MonoBehaviour, ISaveable
         yield return new WaitForSeconds(0.05f);
         
         RSM = FindObjectOfType<RoomManager>();
-        if (RSM.GetHumanNPCCount() <= 0)
+        if (RSM != null && RSM.GetHumanNPCCount() <= 0)
         {
             FriendliesDead();
         }

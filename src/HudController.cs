@@ -272,6 +272,7 @@ SetHealth();
 
     private void OnDestroy()
     {
+        SceneManager.activeSceneChanged -= onSceneChange;
         GSM.playerState.weapon.onWeaponSelected -= onWeaponStateChange;
         GSM.playerState.health.onActionDamage -= TakeDamage;
         GSM.playerState.health.onActionHeal -= SetHealth;

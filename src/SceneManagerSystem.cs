@@ -79,12 +79,13 @@ public class SceneManagerSystem : MonoBehaviour
         SceneManager.LoadScene(scene);
         yield return new WaitForSeconds(.5f);
 
-        // GetScenes cannot be awaited, so the fixed wait is the only sync. If it has not finished,
-        // the checks below use the old list.
+        // The checks below wait for the saved scene list when there is none yet; a failed fetch
+        // leaves the list as it was.
         if (visitedLevels.Count < 1)
         {
-            GetScenes();
-            yield return new WaitForSeconds(.5f);
+            var scenes = savingWrapper.GetScenes();
+            while (!scenes.IsCompleted) yield return null;
+            if (scenes.IsCompletedSuccessfully) visitedLevels = scenes.Result;
         }
 
         string logScenes = "";
@@ -173,8 +174,9 @@ public class SceneManagerSystem : MonoBehaviour
 
         if (visitedLevels.Count < 1)
         {
-            GetScenes();
-            yield return new WaitForSeconds(.5f);
+            var scenes = savingWrapper.GetScenes();
+            while (!scenes.IsCompleted) yield return null;
+            if (scenes.IsCompletedSuccessfully) visitedLevels = scenes.Result;
         }
         
         if (!visitedLevels.Contains(scene))
@@ -246,7 +248,8 @@ public class SceneManagerSystem : MonoBehaviour
     IEnumerator StartNewRemoteGame()
     {
         GSM.gameState.OpenMenu();
-        // Appends to the existing list, unlike the local new game, which resets it.
+        // A new game starts with only scene 0 marked as visited, as the local new game does.
+        visitedLevels = new List<int>();
         visitedLevels.Add(0);
 
         SceneManager.LoadScene(0);

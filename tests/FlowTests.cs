@@ -118,6 +118,14 @@ public class FlowTests
         }
         SavedGame Newest() => new SavedGameRepository().GetUserSavedGames(user.Id).Result.OrderBy(g => g.Id).Last();
         Transform List() => UI.remoteLoad.transform.Find("Panel");
+        void OnToLevelTwo()
+        {
+            Player.position = GameObject.Find("Level1End").transform.position;
+            Until(() => UI.sceneOver1.activeSelf);
+            Click(UI.sceneOver1, "Continue");
+            Until(() => SceneManager.GetActiveScene().buildIndex == 1 && UI.HUD.activeSelf);
+            Seconds(3);
+        }
 
         StartAndLogIn();
         Until(() => UI.introduction.activeSelf);
@@ -149,11 +157,7 @@ public class FlowTests
         PickNewest();
         Until(() => Ammo == 11);
         Seconds(1);
-        Player.position = GameObject.Find("Level1End").transform.position;
-        Until(() => UI.sceneOver1.activeSelf);
-        Click(UI.sceneOver1, "Continue");
-        Until(() => SceneManager.GetActiveScene().buildIndex == 1 && UI.HUD.activeSelf);
-        Seconds(3);
+        OnToLevelTwo();
         Player.position += new Vector3(-2, 0, -4);
         GSM.playerState.health.Damage(30);
         Find<Health>("Zombie1").Damage(40);
@@ -164,6 +168,14 @@ public class FlowTests
         Click(UI.inGameMenu, "Save");
         Until(() => Rows() == rows + 1);
         newest = Newest();
+
+        // A new game forgets the levels played before it: level 2 opens fresh.
+        Click(UI.inGameMenu, "Quit");
+        Click(UI.homeMenu, "NewGame");
+        Click(UI.CharacterControls, "Continue");
+        Seconds(12);
+        OnToLevelTwo();
+        Assert.Equal(100, Find<Health>("Zombie1").currentHealth);
 
         StartAndLogIn();
         Until(() => List().childCount == 11);

@@ -51,6 +51,7 @@ public class MenuTests
         Assert.False(GSM.savingWrapper.saveLocal);
         Assert.Equal(new DateTime(2026, 1, 1, 1, 0, 0).ToString(), SaveList.GetChild(1).Find("Text").GetComponent<TMP_Text>().text);
         Assert.Equal("", menu.userName.text);
+        Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.txt")));
     }
 
     [Fact]
@@ -94,7 +95,8 @@ public class MenuTests
         Until(() => UI.startMenu.activeSelf);
         ApplicationUser stored = null;
         Until(() => (stored = new ApplicationUserRepository().GetApplicationUserByName(name).Result) != null);
-        Assert.Equal(("one", "Bo", "Ray", true), (stored.Password, stored.FirstName, stored.LastName, stored.IsActive));
+        Assert.Equal(("Bo", "Ray", true), (stored.FirstName, stored.LastName, stored.IsActive));
+        Assert.NotNull(new ApplicationUserRepository().GetApplicationUserByLogin(name, "one").Result);
     }
 
     [Fact]
@@ -143,7 +145,7 @@ public class MenuTests
         Start();
         var start = UI.startMenu.GetComponent<StartMenuController>();
         Assert.Equal(start.userName.gameObject, Focus);
-        foreach (var next in new Selectable[] { start.password, start.demo, start.register, start.login })
+        foreach (var next in new Selectable[] { start.password, start.demo, start.register, start.login, start.userName })
         {
             Tap(Key.Tab);
             Assert.Equal(next.gameObject, Focus);

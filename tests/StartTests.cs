@@ -16,5 +16,9 @@ public class StartTests
         Assert.Equal("openingMenuMusic", GSM.soundManager.currentMusicTrack.name);
         Assert.True(GSM.soundManager.currentMusicTrack.source.isPlaying);
         Assert.Empty(Engine.exceptions);
+
+        // The kept manager runs on in a scene with no rooms, such as a menu scene.
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Setting");
+        Frames(3);
     }
 }

@@ -19,7 +19,16 @@ public class StoreTests
         remote.CreateNewUser(new ApplicationUser { Username = name, Password = "secret", Email = name + "@mail.com", CreationDate = DateTime.Now, IsActive = true });
         ApplicationUser user = null;
         Until(() => (user = new ApplicationUserRepository().GetApplicationUserByName(name).Result) != null);
-        Assert.Equal("secret", user.Password);
+        // The store keeps a bcrypt hash, checks it itself and hands no password out.
+        Assert.Null(user.Password);
+        using (var store = Npgsql.NpgsqlDataSource.Create(Environment.GetEnvironmentVariable("GAME_DB_CONNECTION") ?? "Host=localhost;Port=5432;Username=game;Password=game;Database=zombiegame"))
+        using (var query = store.CreateCommand("SELECT password FROM application_users WHERE id = $1"))
+        {
+            query.Parameters.Add(new Npgsql.NpgsqlParameter { Value = user.Id });
+            Assert.StartsWith("$2a$", (string)query.ExecuteScalar());
+        }
+        Assert.Equal(user.Id, new ApplicationUserRepository().GetApplicationUserByLogin(name, "secret").Result.Id);
+        Assert.Null(new ApplicationUserRepository().GetApplicationUserByLogin(name, "Secret").Result);
 
         GSM.savingWrapper.saveLocal = false;
         remote.Save(user.Id);

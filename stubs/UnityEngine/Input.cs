@@ -93,6 +93,7 @@ namespace UnityEngine.InputSystem
         public struct CallbackContext
         {
             internal InputAction action;
+            public bool performed => action.phase == InputActionPhase.Performed;
             public TValue ReadValue<TValue>() where TValue : struct => action.ReadValue<TValue>();
         }
 

@@ -64,8 +64,16 @@ namespace UnityEngine
         {
             var prefs = Load();
             prefs[key] = value;
-            System.IO.File.WriteAllLines(File, prefs.Select(p => p.Key + "\t" + p.Value));
+            Write(prefs);
         }
+
+        public static void DeleteKey(string key)
+        {
+            var prefs = Load();
+            if (prefs.Remove(key)) Write(prefs);
+        }
+
+        static void Write(Dictionary<string, string> prefs) => System.IO.File.WriteAllLines(File, prefs.Select(p => p.Key + "\t" + p.Value));
     }
 
     public enum CursorMode { Auto, ForceSoftware }

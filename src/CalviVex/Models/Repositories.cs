@@ -24,16 +24,18 @@ namespace CalviVex.Models
         internal static string Text(NpgsqlDataReader r, int i) => r.IsDBNull(i) ? null : r.GetString(i);
     }
 
+    /// <summary>Passwords are stored as bcrypt hashes made and checked by the server (pgcrypto); a
+    /// user read from the store carries no password.</summary>
     public class ApplicationUserRepository
     {
-        const string Columns = "SELECT id, username, password, email, first_name, last_name, phone_number, address1, address2, city, state, zip, creation_date, is_active FROM application_users";
+        const string Columns = "SELECT id, username, email, first_name, last_name, phone_number, address1, address2, city, state, zip, creation_date, is_active FROM application_users";
 
         static ApplicationUser Read(NpgsqlDataReader r) => new ApplicationUser
         {
-            Id = r.GetInt32(0), Username = r.GetString(1), Password = r.GetString(2), Email = GameDatabase.Text(r, 3),
-            FirstName = GameDatabase.Text(r, 4), LastName = GameDatabase.Text(r, 5), PhoneNumber = GameDatabase.Text(r, 6),
-            Address1 = GameDatabase.Text(r, 7), Address2 = GameDatabase.Text(r, 8), City = GameDatabase.Text(r, 9),
-            State = GameDatabase.Text(r, 10), Zip = GameDatabase.Text(r, 11), CreationDate = r.GetDateTime(12), IsActive = r.GetBoolean(13),
+            Id = r.GetInt32(0), Username = r.GetString(1), Email = GameDatabase.Text(r, 2),
+            FirstName = GameDatabase.Text(r, 3), LastName = GameDatabase.Text(r, 4), PhoneNumber = GameDatabase.Text(r, 5),
+            Address1 = GameDatabase.Text(r, 6), Address2 = GameDatabase.Text(r, 7), City = GameDatabase.Text(r, 8),
+            State = GameDatabase.Text(r, 9), Zip = GameDatabase.Text(r, 10), CreationDate = r.GetDateTime(11), IsActive = r.GetBoolean(12),
         };
 
         /// <summary>The user with that name, or null when there is none.</summary>
@@ -42,6 +44,17 @@ namespace CalviVex.Models
             var users = await GameDatabase.Query(Columns + " WHERE username = $1 ORDER BY id LIMIT 1", Read, username).ConfigureAwait(false);
             return users.Count > 0 ? users[0] : null;
         }
+
+        /// <summary>The user with that name and password, or null when they do not match.</summary>
+        public async Task<ApplicationUser> GetApplicationUserByLogin(string username, string password)
+        {
+            var users = await GameDatabase.Query(Columns + " WHERE username = $1 AND password = crypt($2, password) ORDER BY id LIMIT 1", Read, username, password).ConfigureAwait(false);
+            return users.Count > 0 ? users[0] : null;
+        }
+
+        /// <summary>The users holding that name or that email.</summary>
+        public async Task<IEnumerable<ApplicationUser>> GetApplicationUsersByNameOrEmail(string username, string email) =>
+            await GameDatabase.Query(Columns + " WHERE username = $1 OR email = $2 ORDER BY id", Read, username, email).ConfigureAwait(false);
 
         public async Task<ApplicationUser> GetApplicationUserById(int id)
         {
@@ -56,15 +69,16 @@ namespace CalviVex.Models
         {
             var ids = await GameDatabase.Query(
                 "INSERT INTO application_users (username, password, email, first_name, last_name, phone_number, address1, address2, city, state, zip, creation_date, is_active) " +
-                "VALUES ($1, $2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13) RETURNING id", r => r.GetInt32(0),
+                "VALUES ($1, crypt($2, gen_salt('bf')), $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13) RETURNING id", r => r.GetInt32(0),
                 user.Username, user.Password, user.Email, user.FirstName, user.LastName, user.PhoneNumber, user.Address1,
                 user.Address2, user.City, user.State, user.Zip, user.CreationDate, user.IsActive).ConfigureAwait(false);
             user.Id = ids[0];
         }
 
+        /// <summary>Writes the user back; the password changes only when the user carries one.</summary>
         public async Task Update(ApplicationUser user) =>
             await GameDatabase.Query(
-                "UPDATE application_users SET username = $2, password = $3, email = $4, first_name = $5, last_name = $6, phone_number = $7, " +
+                "UPDATE application_users SET username = $2, password = COALESCE(crypt($3, gen_salt('bf')), password), email = $4, first_name = $5, last_name = $6, phone_number = $7, " +
                 "address1 = $8, address2 = $9, city = $10, state = $11, zip = $12, is_active = $13 WHERE id = $1 RETURNING id", r => r.GetInt32(0),
                 user.Id, user.Username, user.Password, user.Email, user.FirstName, user.LastName, user.PhoneNumber, user.Address1,
                 user.Address2, user.City, user.State, user.Zip, user.IsActive).ConfigureAwait(false);

@@ -23,3 +23,7 @@ CREATE TABLE IF NOT EXISTS saved_games (
     save_time TIMESTAMP NOT NULL,
     game_data TEXT NOT NULL
 );
+
+-- Passwords are kept as bcrypt hashes; a password stored in plain text before that is hashed once.
+CREATE EXTENSION IF NOT EXISTS pgcrypto;
+UPDATE application_users SET password = crypt(password, gen_salt('bf')) WHERE password NOT LIKE '$2a$%';

@@ -48,17 +48,16 @@ namespace CalviVex.SavingSystem
             string serializedState;
             //Start from the user's most recent save in the database, or from an empty state if there is none
             try{
-                // If the player has no saves, FirstOrDefault returns null and reading GameData
-                // throws. The catch then starts from an empty state. Any repository or JSON
-                // failure also falls into that catch and silently discards earlier scenes.
-                string mostRecentSave = (await savedGameRepository.GetAllSavedGames())
-                                            .Where(g => g.UserId == userId)
+                // A player with no saves starts from an empty state. A repository or JSON failure
+                // writes no save, so the earlier scenes are not lost.
+                string mostRecentSave = (await savedGameRepository.GetUserSavedGames(userId))
                                             .OrderByDescending(g => g.SaveTime)
                                             .FirstOrDefault()
-                                            .GameData; 
-                state = DeserializeState(mostRecentSave);
-            }catch{
-                state = new Dictionary<string, object>();
+                                            ?.GameData; 
+                state = mostRecentSave == null ? new Dictionary<string, object>() : DeserializeState(mostRecentSave);
+            }catch(Exception e){
+                Debug.LogException(e);
+                return;
             }
             
             // Merging into the previous state keeps entries from scenes other than the active one,
@@ -318,7 +317,7 @@ namespace CalviVex.SavingSystem
                                     objectToAdd = Instantiate(saveablePrefabs[8]);
                                     break;
                                 case "zombieBoss1":
-                                    objectToAdd = Instantiate(saveablePrefabs[0]);
+                                    objectToAdd = Instantiate(saveablePrefabs[9]);
                                     break;
                                 default:
                                     turnOn = false;

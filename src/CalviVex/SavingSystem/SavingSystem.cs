@@ -231,7 +231,7 @@ namespace CalviVex.SavingSystem
 
                     if (scene == SceneManager.GetActiveScene().buildIndex)
                     {
-                        GameObject ob = new GameObject();
+                        GameObject ob = null;
                         bool isNameFound = true;
                         switch (name)
                         {
@@ -306,11 +306,8 @@ namespace CalviVex.SavingSystem
                             }
 
                             ob.GetComponent<SaveableEntity>().SetUniqueIdentifier(data.Key.ToString());
-                            Dictionary<string, object> ds = new Dictionary<string, object>
-                            {
-                                { ob.GetComponent<SaveableEntity>().GetUniqueIdentifier(), ob},
-
-                            };
+                            // The saved component states, keyed by component type as RestoreState reads them.
+                            Dictionary<string, object> ds = objstate;
                             ob.GetComponent<SaveableEntity>().RestoreState(ds);
                         }
                     }

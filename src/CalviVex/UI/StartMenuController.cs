@@ -94,6 +94,10 @@ namespace CalviVex.UI
                     currentField = field.login;
                     login.Select();
                     break;
+                case field.login:
+                    currentField = field.username;
+                    userName.ActivateInputField();
+                    break;
                
             }
             

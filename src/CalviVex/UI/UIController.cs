@@ -60,6 +60,7 @@ namespace CalviVex.UI
         private bool isNewGame;
         public bool bossMusicPlaying;
         private SoundEffect currentMusicTrack;
+        private float introductionVolume;
 
         // Awake is called when the script instance is being loaded
         private void Awake()
@@ -68,6 +69,7 @@ namespace CalviVex.UI
             userRepository = new ApplicationUserRepository();
             gameRepository = new SavedGameRepository();
             errors = new List<GameObject>();
+            introductionVolume = introductionAudioSource.volume;
 
             // Find the Game System Manager
             GSM = FindObjectOfType<GameSystemManager>();
@@ -113,7 +115,7 @@ namespace CalviVex.UI
             GSM.soundManager.StopMusicTrack(SoundEffect.OpeningMenuMusic);
 
             introduction.SetActive(true);
-            introductionAudioSource.volume = introductionAudioSource.volume * GSM.settings.commentaryVolume * GSM.settings.masterVolume;
+            introductionAudioSource.volume = introductionVolume * GSM.settings.commentaryVolume * GSM.settings.masterVolume;
             introduction.GetComponent<Animator>().SetInteger("Track", 0);
             StartCoroutine(ResetAnimator(introduction.GetComponent<Animator>()));
             
@@ -291,7 +293,9 @@ namespace CalviVex.UI
         {
             UpdateGameStats();
 
-            if (isPlaying)
+            // The started and canceled phases of the key press reach here too; only performed
+            // toggles the menu.
+            if (isPlaying && obj.performed)
             {
 
                 if (!inGameMenu.activeSelf)
@@ -464,7 +468,8 @@ namespace CalviVex.UI
             // Clear game stats
             GSM.ClearGameStats();
 
-            // Add end game callback
+            // Add end game callback, once
+            GSM.onFriendliesDead -= onFriendliesDeadHandler;
             GSM.onFriendliesDead += onFriendliesDeadHandler;
 
             ActivateHud();
@@ -641,15 +646,17 @@ namespace CalviVex.UI
             string inputUsername = startMenu.GetComponent<StartMenuController>().userName.text;
             string inputPassword = startMenu.GetComponent<StartMenuController>().password.text;
 
-            ApplicationUser user = await userRepository.GetApplicationUserByName(inputUsername);
-            if (string.IsNullOrEmpty(inputUsername) || string.IsNullOrEmpty(inputPassword) || user == null || user.Password != inputPassword)
+            // The store checks the password against its hash and returns the user only on a match.
+            ApplicationUser user = await userRepository.GetApplicationUserByLogin(inputUsername, inputPassword);
+            if (string.IsNullOrEmpty(inputUsername) || string.IsNullOrEmpty(inputPassword) || user == null)
             {
                 startMenu.GetComponent<StartMenuController>().DisplayError();
             }
             else
             {
                 PlayerPrefs.SetString("Username", inputUsername);
-                PlayerPrefs.SetString("Userpassword", inputPassword);
+                // The password is never kept on disk; a copy left by an earlier version is removed.
+                PlayerPrefs.DeleteKey("Userpassword");
 
                 DeactivateUI();
                 remoteLoad.SetActive(true);
@@ -690,6 +697,8 @@ namespace CalviVex.UI
                 }
                 errors = new List<GameObject>();
             }
+            // Errors left by the account creation form are not this form's.
+            errors = new List<GameObject>();
 
             if (errors.Count > 0)
             {
@@ -725,7 +734,8 @@ namespace CalviVex.UI
 
         public async void CreateNewUser()
         {
-            var existingUsers = (await userRepository.GetAllApplicationUsers()).ToList();
+            // Only the users holding the chosen name or email are fetched.
+            var existingUsers = (await userRepository.GetApplicationUsersByNameOrEmail(createAccount.GetComponent<CreateUserController>().userName.text, createAccount.GetComponent<CreateUserController>().email.text)).ToList();
             Match match = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$").Match(createAccount.GetComponent<CreateUserController>().email.text);
 
 
