@@ -133,7 +133,7 @@ public class GameState : MonoBehaviour
 
     void OnDestroy()
     {
-        GSM.GetComponentInChildren<PlayerState>().onPlayerStateInitialized -= onPlayerStateInitialized;
+        GSM.playerState.onPlayerStateInitialized -= onPlayerStateInitialized;
         GSM.onFriendliesDead -= OnGameOver;
         GSM.onWinGame -= OnGameOver;
         GSM.playerState.health.onActionDie -= OnPlayerDie;

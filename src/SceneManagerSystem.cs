@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -83,9 +84,8 @@ public class SceneManagerSystem : MonoBehaviour
         // leaves the list as it was.
         if (visitedLevels.Count < 1)
         {
-            var scenes = savingWrapper.GetScenes();
+            var scenes = GetScenes();
             while (!scenes.IsCompleted) yield return null;
-            if (scenes.IsCompletedSuccessfully) visitedLevels = scenes.Result;
         }
 
         string logScenes = "";
@@ -147,9 +147,9 @@ public class SceneManagerSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// async void: callers cannot await it and rely on fixed waits instead.
+    /// Coroutines wait for the returned task; a failed fetch leaves visitedLevels as it was.
     /// </summary>
-    public async void GetScenes()
+    public async Task GetScenes()
     {
          visitedLevels = await savingWrapper.GetScenes();
     }
@@ -174,9 +174,8 @@ public class SceneManagerSystem : MonoBehaviour
 
         if (visitedLevels.Count < 1)
         {
-            var scenes = savingWrapper.GetScenes();
+            var scenes = GetScenes();
             while (!scenes.IsCompleted) yield return null;
-            if (scenes.IsCompletedSuccessfully) visitedLevels = scenes.Result;
         }
         
         if (!visitedLevels.Contains(scene))

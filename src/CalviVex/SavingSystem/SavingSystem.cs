@@ -307,8 +307,7 @@ namespace CalviVex.SavingSystem
 
                             ob.GetComponent<SaveableEntity>().SetUniqueIdentifier(data.Key.ToString());
                             // The saved component states, keyed by component type as RestoreState reads them.
-                            Dictionary<string, object> ds = objstate;
-                            ob.GetComponent<SaveableEntity>().RestoreState(ds);
+                            ob.GetComponent<SaveableEntity>().RestoreState(objstate);
                         }
                     }
                 }

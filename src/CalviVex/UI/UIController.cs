@@ -697,9 +697,6 @@ namespace CalviVex.UI
                 }
                 errors = new List<GameObject>();
             }
-            // Errors left by the account creation form are not this form's.
-            errors = new List<GameObject>();
-
             if (errors.Count > 0)
             {
                 Vector3 oldPosition = updateAccount.GetComponent<UpdateAccountInfoController>().errorContainer.transform.position;
@@ -789,6 +786,9 @@ namespace CalviVex.UI
                     newError.transform.position = oldPosition;
 
                 }
+                // The errors now stand on this form; the list is cleared so the account form does
+                // not show them too.
+                errors = new List<GameObject>();
             }
             else
             {
