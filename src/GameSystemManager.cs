@@ -16,7 +16,7 @@ using Object = System.Object;
 /// </summary>
 public class GameSystemManager : MonoBehaviour, ISaveable
 {
-    // Public Varialbes
+    // Public Variables
     [HideInInspector] public PlayerInput playerInput;
     [HideInInspector] public GameState gameState;
     [HideInInspector] public PlayerState playerState;
@@ -129,12 +129,12 @@ public class GameSystemManager : MonoBehaviour, ISaveable
         LSM = FindObjectOfType<LevelSystemManager>();
         // Stats are keyed by build index as a string, e.g. scene 2 gives "2". Each call overwrites
         // that level's single entry.
-        var sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex.ToString();
+        var levelIndex = UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex.ToString();
         var newGameStats = new PlayerPerformanceStats();
         newGameStats.zombiesKilled = LSM.score.zombiesKilled;
         newGameStats.humansKilled = LSM.score.humansKilled;
         newGameStats.humansHealed = LSM.score.humansHealed;
-        gameStats[sceneName] = newGameStats;
+        gameStats[levelIndex] = newGameStats;
     }
 
     public Dictionary<string, PlayerPerformanceStats> GetGameStats()

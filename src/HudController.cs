@@ -89,7 +89,7 @@ public class HudController : MonoBehaviour
         SceneManager.activeSceneChanged += onSceneChange;
     }
 
-    private void onSceneChange(Scene arg0, Scene arg1)
+    private void onSceneChange(Scene previousScene, Scene newScene)
     {
         LSM = FindObjectOfType<LevelSystemManager>();
     }
@@ -223,51 +223,51 @@ SetHealth();
 
         List<WeaponType> weaponTypeList = GSM.playerState.weapon.WeaponList;
 
-        List<GameObject> lostWeapon = new List<GameObject>();
-        List<GameObject> instantiateWeapon = new List<GameObject>();
+        List<GameObject> weaponIcons = new List<GameObject>();
+        List<GameObject> weaponIconInstances = new List<GameObject>();
 
         // The fist icon always comes first, then one icon for each entry in WeaponList, in list
         // order.
-        lostWeapon.Add(weaponFist);
+        weaponIcons.Add(weaponFist);
         foreach (WeaponType weaponType in weaponTypeList)
         {
             if (weaponType == WeaponType.Pistol)
             {
-                lostWeapon.Add(weaponPistol);
+                weaponIcons.Add(weaponPistol);
             }
             else if (weaponType == WeaponType.Rifle)
             {
-                lostWeapon.Add(weaponRifle);
+                weaponIcons.Add(weaponRifle);
             }
             else if (weaponType == WeaponType.SerumGun)
             {
-                lostWeapon.Add(weaponChemical);
+                weaponIcons.Add(weaponChemical);
             }
             else if (weaponType == WeaponType.Shotgun)
             {
-                lostWeapon.Add(weaponShotgun);
+                weaponIcons.Add(weaponShotgun);
             }
             else if (weaponType == WeaponType.NoiseMaker)
             {
-                lostWeapon.Add(weaponNoisemaker);
+                weaponIcons.Add(weaponNoisemaker);
             }
         }
 
         // Re-instantiate
 
-        foreach (GameObject weapon in lostWeapon)
+        foreach (GameObject weapon in weaponIcons)
         {
-            GameObject weaporInstance = Instantiate(weapon, weaponContainer.transform.position, Quaternion.identity, weaponContainer.transform);
+            GameObject weaponIconInstance = Instantiate(weapon, weaponContainer.transform.position, Quaternion.identity, weaponContainer.transform);
             // Every icon starts grey; only the current weapon is turned white below.
-            weaporInstance.GetComponent<Image>().color = Color.gray;
-            instantiateWeapon.Add(weaporInstance);
+            weaponIconInstance.GetComponent<Image>().color = Color.gray;
+            weaponIconInstances.Add(weaponIconInstance);
         }
 
         // The WeaponList index is used directly on the icon list. The two line up only while
         // WeaponList starts with Fist and every later entry has an icon.
         int index = weaponTypeList.IndexOf(GSM.playerState.weapon.CurrentWeaponType);
 
-        instantiateWeapon[index].GetComponent<Image>().color = Color.white;
+        weaponIconInstances[index].GetComponent<Image>().color = Color.white;
     }
 
     private void OnDestroy()

@@ -6,14 +6,14 @@ using UnityEngine.EventSystems;
 public class MainMenuSetting : MonoBehaviour
 {
 
-    GameObject obj;
-    GlobalSetingScriptManager GlobalSeting;
+    GameObject settingsObject;
+    GlobalSetingScriptManager globalSetting;
     void Awake()
     {
         // A fresh GameObject is created on every Awake so this menu always has its own settings
         // component to call.
-        obj = new GameObject();
-        GlobalSeting = obj.AddComponent<GlobalSetingScriptManager>();
+        settingsObject = new GameObject();
+        globalSetting = settingsObject.AddComponent<GlobalSetingScriptManager>();
     }
 
 
@@ -40,13 +40,13 @@ public class MainMenuSetting : MonoBehaviour
         {
             onClickedGameObject.GetComponent<Image>().color = Color.red;
 
-            GlobalSeting.MuteAll();
+            globalSetting.MuteAll();
 
         }
         else
         {
             onClickedGameObject.GetComponent<Image>().color = Color.green;
-            GlobalSeting.UnmuteAll();
+            globalSetting.UnmuteAll();
 
         }
 

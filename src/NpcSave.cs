@@ -70,7 +70,7 @@ public class NpcSave : MonoBehaviour, ISaveable {
         // Each value is serialized on its own and the whole dictionary is serialized again, so
         // every field is a JSON string nested inside the outer JSON.
         Dictionary<string, object> dict = new Dictionary<string, object> {
-            ["type"] = JsonConvert.SerializeObject(gameObject.tag.ToString()),
+            ["type"] = JsonConvert.SerializeObject(gameObject.tag),
             ["scene"] = JsonConvert.SerializeObject(SceneManager.GetActiveScene().buildIndex),
             ["position"] = JsonConvert.SerializeObject(position),
             ["rotation"] = JsonConvert.SerializeObject(rotation),

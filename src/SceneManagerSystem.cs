@@ -46,9 +46,9 @@ public class SceneManagerSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Both save coroutines set isLoading while they run; LNS waits on that flag.
+    /// Both save coroutines set isLoading while they run; LoadNextSceneRoutine waits on that flag.
     /// </summary>
-    public void StartLSL(int scene)
+    public void SaveAndLoadScene(int scene)
     {
         if (savingWrapper.saveLocal)
         {
@@ -88,11 +88,6 @@ public class SceneManagerSystem : MonoBehaviour
             while (!scenes.IsCompleted) yield return null;
         }
 
-        string logScenes = "";
-        foreach (var level in visitedLevels)
-        {
-            logScenes += level + " ";
-        }
         // First visit: record the level and save. Revisit: restore that level's saved state.
         if (!visitedLevels.Contains(scene))
         {
@@ -239,12 +234,12 @@ public class SceneManagerSystem : MonoBehaviour
         Time.timeScale = 1;
     }
 
-    public void SNG_remote()
+    public void StartNewRemoteGame()
     {
-        StartCoroutine(nameof(StartNewRemoteGame));
+        StartCoroutine(nameof(StartNewRemoteGameRoutine));
     }
     
-    IEnumerator StartNewRemoteGame()
+    IEnumerator StartNewRemoteGameRoutine()
     {
         GSM.gameState.OpenMenu();
         // A new game starts with only scene 0 marked as visited, as the local new game does.
@@ -269,10 +264,10 @@ public class SceneManagerSystem : MonoBehaviour
         GSM.gameState.OpenMenu();
         savingWrapper.LoadFull(true, 0, 0);
         
-        StartCoroutine(nameof(LLG));
+        StartCoroutine(nameof(LoadLocalGameRoutine));
     }
 
-    IEnumerator LLG()
+    IEnumerator LoadLocalGameRoutine()
     {
         // FadeIn scales by Time.deltaTime, which is 0 at timeScale 0, so the fade would stall
         // without this.
@@ -288,9 +283,9 @@ public class SceneManagerSystem : MonoBehaviour
         GSM.gameState.CloseMenu();
     }
     
-    public void SNG_local()
+    public void StartNewLocalGame()
     {
-        StartCoroutine(nameof(StartNewLocalGame));
+        StartCoroutine(nameof(StartNewLocalGameRoutine));
     }
 
     public void ActivateFader()
@@ -302,7 +297,7 @@ public class SceneManagerSystem : MonoBehaviour
         StartCoroutine(nameof(FadeIn));   
     }
     
-    IEnumerator StartNewLocalGame()
+    IEnumerator StartNewLocalGameRoutine()
     {
         // A local new game starts with only scene 0 marked as visited.
         visitedLevels = new List<int>();
@@ -408,19 +403,19 @@ public class SceneManagerSystem : MonoBehaviour
 
     public void LoadNextScene(int scene)
     {
-        StartCoroutine(nameof(LNS), scene);
+        StartCoroutine(nameof(LoadNextSceneRoutine), scene);
     }
 
-    IEnumerator LNS(int nextScene)
+    IEnumerator LoadNextSceneRoutine(int nextScene)
     {
-        // Set the screen to back
+        // Set the screen to black
         Color fadeColor = fader.color;
         // Starts opaque so the load happens behind a black screen.
         fadeColor.a = 1;
         fader.color = fadeColor;
          
         GSM.gameState.CloseMenu();
-        StartLSL(nextScene);
+        SaveAndLoadScene(nextScene);
 
         // Waits until SaveDataLocal or SaveDataRemote has finished.
         while (isLoading)

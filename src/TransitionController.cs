@@ -80,12 +80,12 @@ public class TransitionController : MonoBehaviour
     IEnumerator ChangeSkinColor()
     {
         Color currentColor = skin.materials[1].color;
-        Color change = new Color(0.043137256f, 0.3019608f, 0.0f, 1f);
+        Color zombieSkinColor = new Color(0.043137256f, 0.3019608f, 0.0f, 1f);
 
         for (int i = 0; i < 20; ++i)
         {
 
-            skin.materials[1].color = Color.Lerp(currentColor, change, 0.05f);
+            skin.materials[1].color = Color.Lerp(currentColor, zombieSkinColor, 0.05f);
             currentColor = skin.materials[1].color;
             yield return new WaitForSeconds(0.1f);
         }

@@ -184,11 +184,11 @@ namespace CalviVex.SavingSystem
             }//If the scene was saved before, destroy objects that are missing from the state. This will get rid of dead zombies and picked up items etc.
             SaveableEntity[] allComponents = FindObjectsOfType<SaveableEntity>();
             foreach(SaveableEntity component in allComponents){
-                string UID = component.GetUniqueIdentifier();
-                if(state.ContainsKey(UID)){
+                string id = component.GetUniqueIdentifier();
+                if(state.ContainsKey(id)){
                     // Each value is round-tripped through ToString because, after JSON
                     // deserialization, nested objects arrive as JObject rather than as Dictionary.
-                    component.RestoreRemoteState(JsonConvert.DeserializeObject<Dictionary<string,object>>(state[UID].ToString()));
+                    component.RestoreRemoteState(JsonConvert.DeserializeObject<Dictionary<string,object>>(state[id].ToString()));
                 }else if(removeInactive){
                     Destroy(component.transform.gameObject);
                 }
@@ -204,38 +204,38 @@ namespace CalviVex.SavingSystem
             SaveableEntity[] allComponents = FindObjectsOfType<SaveableEntity>();
             // Iterating over a copy lets entries be removed from the state without invalidating
             // the enumerator.
-            Dictionary<string, object> tempDict = new Dictionary<string,object>(state);
-            foreach(var thing in tempDict){
-                if(thing.Key != "scene" && thing.Key != ""){
-                    Dictionary<string,object> girlD;
+            Dictionary<string, object> stateCopy = new Dictionary<string,object>(state);
+            foreach(var entry in stateCopy){
+                if(entry.Key != "scene" && entry.Key != ""){
+                    Dictionary<string,object> firstComponentState;
                     try{
                         // The cast succeeds for entries captured in this session, which are still
                         // Dictionary objects. Entries loaded from JSON are JObjects, so the cast
                         // throws and the catch reparses them from text. Either way, the scene is
                         // read from the entity's first component.
-                        KeyValuePair<string,object> girl = ((Dictionary<string,object>)thing.Value).First();
-                        girlD = DeserializeState(girl.Value.ToString());
+                        KeyValuePair<string,object> firstComponent = ((Dictionary<string,object>)entry.Value).First();
+                        firstComponentState = DeserializeState(firstComponent.Value.ToString());
                     }catch{
-                        Dictionary<string,object> doctor = DeserializeState(thing.Value.ToString());
-                        girlD = DeserializeState(doctor.First().Value.ToString());
+                        Dictionary<string,object> entityState = DeserializeState(entry.Value.ToString());
+                        firstComponentState = DeserializeState(entityState.First().Value.ToString());
                         
                     }
 
                     
                     // Every entity's first component records the scene it was captured in.
-                    int sceneIndex = int.Parse(girlD["scene"].ToString());
+                    int sceneIndex = int.Parse(firstComponentState["scene"].ToString());
                     // Only entries for the active scene are checked against live objects. Entries
                     // from other scenes cannot be matched here and are kept.
                     if(sceneIndex == SceneManager.GetActiveScene().buildIndex){
                         var matchFound = false;
                         foreach(SaveableEntity component in allComponents){
-                            if(component.GetUniqueIdentifier() == thing.Key){
+                            if(component.GetUniqueIdentifier() == entry.Key){
                                 matchFound = true;
                                 break;
                             }
                         }
                         if(!matchFound){
-                            state.Remove(thing.Key);
+                            state.Remove(entry.Key);
                         }
                     }
                     
@@ -348,7 +348,7 @@ namespace CalviVex.SavingSystem
                                 }
                                 // Reusing the saved identifier makes the next capture overwrite
                                 // this entry instead of adding a duplicate.
-                                objectToAdd.GetComponent<SaveableEntity>().SetUniqueIdentifier(stateItem.Key.ToString());
+                                objectToAdd.GetComponent<SaveableEntity>().SetUniqueIdentifier(stateItem.Key);
 
                                 Dictionary<string,object> entityState = new Dictionary<string, object>();
                                 entityState.Add(objectToAdd.GetComponent<SaveableEntity>().GetUniqueIdentifier(),objectToAdd);
@@ -382,18 +382,18 @@ namespace CalviVex.SavingSystem
         /// </summary>
         private List<int> GetVisitedScenes(Dictionary<string,object> state){
             List<int> visitedScenes = new List<int>();
-            foreach(var thing in state){
-                if(thing.Key != "scene" && thing.Key != ""){
-                    Dictionary<string, object> deserializedInnerDict = DeserializeState(thing.Value.ToString());
+            foreach(var entry in state){
+                if(entry.Key != "scene" && entry.Key != ""){
+                    Dictionary<string, object> deserializedInnerDict = DeserializeState(entry.Value.ToString());
                     // Use LINQ to retrieve the first element from the dictionary
 
-                    KeyValuePair<string,object> girl = ((Dictionary<string,object>)deserializedInnerDict).First();
+                    KeyValuePair<string,object> firstComponent = deserializedInnerDict.First();
 
-                    Dictionary<string,object> serializedComponent = DeserializeState(girl.Value.ToString());
+                    Dictionary<string,object> serializedComponent = DeserializeState(firstComponent.Value.ToString());
 
-                    foreach(KeyValuePair<string, object> test in serializedComponent){
-                        if(test.Key == "scene"){
-                            visitedScenes.Add(int.Parse(test.Value.ToString()));
+                    foreach(KeyValuePair<string, object> field in serializedComponent){
+                        if(field.Key == "scene"){
+                            visitedScenes.Add(int.Parse(field.Value.ToString()));
                         }
                     }
                     

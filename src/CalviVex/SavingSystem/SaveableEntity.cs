@@ -34,9 +34,9 @@ namespace CalviVex.SavingSystem
         public void RestoreState(Dictionary<string,object> state){
             foreach(ISaveable saveable in GetComponents<ISaveable>()){
 
-                string aName = saveable.GetType().ToString();
-                if(state.ContainsKey(aName)){
-                    saveable.RestoreState(state[aName]);
+                string typeName = saveable.GetType().ToString();
+                if(state.ContainsKey(typeName)){
+                    saveable.RestoreState(state[typeName]);
                 }
             }
         }
@@ -46,9 +46,9 @@ namespace CalviVex.SavingSystem
         /// </summary>
         public void RestoreRemoteState(Dictionary<string,object> state){
             foreach(ISaveable saveable in GetComponents<ISaveable>()){
-                string aName = saveable.GetType().ToString();
-                if(state.ContainsKey(aName)){
-                    saveable.RestoreState(state[aName]);
+                string typeName = saveable.GetType().ToString();
+                if(state.ContainsKey(typeName)){
+                    saveable.RestoreState(state[typeName]);
                 }
             }
         }

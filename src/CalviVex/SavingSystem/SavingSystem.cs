@@ -24,7 +24,7 @@ namespace CalviVex.SavingSystem
             RSM = FindObjectOfType<RoomManager>();
             GSM = FindObjectOfType<GameSystemManager>();
         }
-        public IEnumerator LoadLastScene(string saveFile)
+        public IEnumerator LoadLastSceneRoutine(string saveFile)
         {
             Dictionary<string, object> state = LoadFile(saveFile);
             if (state.ContainsKey("scene")) {
@@ -38,7 +38,7 @@ namespace CalviVex.SavingSystem
             yield return null;
         }
 
-        public IEnumerator StartNewGame(string saveFile)
+        public IEnumerator StartNewGameRoutine(string saveFile)
         {
 
             state = new Dictionary<string, object>();
@@ -48,15 +48,15 @@ namespace CalviVex.SavingSystem
         }
 
 
-        public void StartLLS(string saveFile)
+        public void LoadLastScene(string saveFile)
         {
 
-            StartCoroutine("LoadLastScene", saveFile);
+            StartCoroutine(nameof(LoadLastSceneRoutine), saveFile);
         }
-        public void StartSNG(string saveFile)
+        public void StartNewGame(string saveFile)
         {
 
-            StartCoroutine("StartNewGame", saveFile);
+            StartCoroutine(nameof(StartNewGameRoutine), saveFile);
         }
         public void Load(string saveFile)
         {
@@ -140,18 +140,18 @@ namespace CalviVex.SavingSystem
                 if (scene == SceneManager.GetActiveScene().buildIndex)
                 {
 
-                    bool isExist = false;
-                    foreach (SaveableEntity gameObject in objects)
+                    bool exists = false;
+                    foreach (SaveableEntity saveable in objects)
                     {
-                        if (gameObject.GetUniqueIdentifier() == data.Key)
+                        if (saveable.GetUniqueIdentifier() == data.Key)
                         {
-                            isExist = true;
+                            exists = true;
                             break;
 
                         }
 
                     }
-                    if (!isExist)
+                    if (!exists)
                     {
                         state.Remove(data.Key);
                     }
@@ -195,34 +195,34 @@ namespace CalviVex.SavingSystem
                     continue;
 
                
-                bool isExist = false;
-                foreach (SaveableEntity gameObject in saveables)
+                bool exists = false;
+                foreach (SaveableEntity saveable in saveables)
                 {
-                    if (gameObject.GetUniqueIdentifier() == data.Key)
+                    if (saveable.GetUniqueIdentifier() == data.Key)
                     {
-                        isExist = true;
+                        exists = true;
                         break;
 
                     }
 
                 }
-                if (!isExist)
+                if (!exists)
                 {
-                    Dictionary<string,object> objstate = (Dictionary<string, object>)data.Value;
+                    Dictionary<string,object> entityState = (Dictionary<string, object>)data.Value;
                     string name = "";
                     int scene = 0;
-                    foreach (KeyValuePair<string, object> item in (Dictionary<string, object>)data.Value)
+                    foreach (KeyValuePair<string, object> component in (Dictionary<string, object>)data.Value)
                     {
-                        foreach (KeyValuePair<string, object> gj in (Dictionary<string, object>)item.Value)
+                        foreach (KeyValuePair<string, object> field in (Dictionary<string, object>)component.Value)
                         {
-                            if (gj.Key == "scene")
+                            if (field.Key == "scene")
                             {
-                                scene = ((int)gj.Value);
+                                scene = ((int)field.Value);
                             }
 
-                            if (gj.Key == "type")
+                            if (field.Key == "type")
                             {
-                                name = ((string)gj.Value);
+                                name = ((string)field.Value);
                             }
                         }
 
@@ -231,44 +231,44 @@ namespace CalviVex.SavingSystem
 
                     if (scene == SceneManager.GetActiveScene().buildIndex)
                     {
-                        GameObject ob = null;
+                        GameObject spawned = null;
                         bool isNameFound = true;
                         switch (name)
                         {
 
                             case "friendly1":
-                                ob = Instantiate(saveablePrefabs[0]);
+                                spawned = Instantiate(saveablePrefabs[0]);
                                 break;
                             case "friendly2":
-                                ob = Instantiate(saveablePrefabs[1]);
+                                spawned = Instantiate(saveablePrefabs[1]);
                                 break;
                             case "friendly3":
-                                ob = Instantiate(saveablePrefabs[2]);
+                                spawned = Instantiate(saveablePrefabs[2]);
                                 break;
                             case "friendly4":
-                                ob = Instantiate(saveablePrefabs[3]);
+                                spawned = Instantiate(saveablePrefabs[3]);
                                 break;
                             case "friendly5":
-                                ob = Instantiate(saveablePrefabs[4]);
+                                spawned = Instantiate(saveablePrefabs[4]);
                                 break;
 
                             case "friendly6":
-                                ob = Instantiate(saveablePrefabs[5]);
+                                spawned = Instantiate(saveablePrefabs[5]);
                                 break;
                                 case "friendly7":
-                                ob = Instantiate(saveablePrefabs[10]);
+                                spawned = Instantiate(saveablePrefabs[10]);
                                 break;
                             case "zombie1":
-                                ob = Instantiate(saveablePrefabs[6]);
+                                spawned = Instantiate(saveablePrefabs[6]);
                                 break;
                             case "zombie2":
-                                ob = Instantiate(saveablePrefabs[7]);
+                                spawned = Instantiate(saveablePrefabs[7]);
                                 break;
                             case "zombie3":
-                                ob = Instantiate(saveablePrefabs[8]);
+                                spawned = Instantiate(saveablePrefabs[8]);
                                 break;
                             case "zombieBoss1":
-                                ob = Instantiate(saveablePrefabs[9]);
+                                spawned = Instantiate(saveablePrefabs[9]);
                                 break;
                             default:
                                 isNameFound = false;
@@ -279,35 +279,35 @@ namespace CalviVex.SavingSystem
 
                         if (isNameFound)
                         {
-                            foreach (KeyValuePair<string, object> iz in (Dictionary<string, object>)data.Value)
+                            foreach (KeyValuePair<string, object> component in (Dictionary<string, object>)data.Value)
                             {
-                                foreach (KeyValuePair<string, object> item in (Dictionary<string, object>)iz.Value)
+                                foreach (KeyValuePair<string, object> item in (Dictionary<string, object>)component.Value)
                                 {
                                     if (item.Key == "position")
                                     {
-                                        ob.transform.position = ((SerializableVector3)(item.Value)).ToVector();
+                                        spawned.transform.position = ((SerializableVector3)(item.Value)).ToVector();
                                     }
 
                                     if (item.Key == "rotation")
                                     {
-                                        ob.transform.rotation = ((SerializableQuaternion)(item.Value)).ToQuaternion();
+                                        spawned.transform.rotation = ((SerializableQuaternion)(item.Value)).ToQuaternion();
                                     }
 
                                     if (item.Key == "health")
                                     {
-                                        ob.GetComponent<Health>().currentHealth = ((int)item.Value);
+                                        spawned.GetComponent<Health>().currentHealth = ((int)item.Value);
                                     }      
                                     
                                     if (item.Key == "food")
                                     {
-                                        ob.GetComponent<Food>().currentFood = ((int)item.Value);
+                                        spawned.GetComponent<Food>().currentFood = ((int)item.Value);
                                     }
                                 }
                             }
 
-                            ob.GetComponent<SaveableEntity>().SetUniqueIdentifier(data.Key.ToString());
+                            spawned.GetComponent<SaveableEntity>().SetUniqueIdentifier(data.Key);
                             // The saved component states, keyed by component type as RestoreState reads them.
-                            ob.GetComponent<SaveableEntity>().RestoreState(objstate);
+                            spawned.GetComponent<SaveableEntity>().RestoreState(entityState);
                         }
                     }
                 }
@@ -333,9 +333,9 @@ namespace CalviVex.SavingSystem
                 if (data.Key == "scene")
                     continue;
 
-                foreach (KeyValuePair<string, object> item2 in (Dictionary<string, object>)data.Value)
+                foreach (KeyValuePair<string, object> component in (Dictionary<string, object>)data.Value)
                 {
-                    foreach (KeyValuePair<string, object> item in (Dictionary<string, object>)item2.Value)
+                    foreach (KeyValuePair<string, object> item in (Dictionary<string, object>)component.Value)
                     {
                         if (item.Key == "scene")
                         {

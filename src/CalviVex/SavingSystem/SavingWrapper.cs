@@ -24,7 +24,7 @@ namespace CalviVex.SavingSystem
         {
             if (loadLocal)
             {
-                savingSystem.StartSNG(defaultSaveFile);
+                savingSystem.StartNewGame(defaultSaveFile);
             }
             else
             {
@@ -36,7 +36,7 @@ namespace CalviVex.SavingSystem
         {
             if (loadLocal)
             {
-                savingSystem.StartLLS(defaultSaveFile);
+                savingSystem.LoadLastScene(defaultSaveFile);
             }
             else if (gameId != 0)
             {

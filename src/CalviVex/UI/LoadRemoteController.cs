@@ -47,9 +47,9 @@ namespace CalviVex.UI
             {
                 // Set before the await so that a second call made during the fetch does nothing.
                 loading = true;
-                var savedGamesEnum = await gameRepository.GetUserSavedGames(userId);
+                var savedGames = await gameRepository.GetUserSavedGames(userId);
                 // Newest first, capped at ten. With three saves all three are shown.
-                games = savedGamesEnum.OrderByDescending(g => g.SaveTime).Take(10).ToList();
+                games = savedGames.OrderByDescending(g => g.SaveTime).Take(10).ToList();
                 
                 if (games == null || games.Count < 1)
                 {
@@ -61,11 +61,11 @@ namespace CalviVex.UI
                     {
                         // Each entry's text is the save time, which is also what LoadSelectedGame
                         // uses to find the game again.
-                        var GO = Instantiate(menuItem);
-                        GO.transform.SetParent(gameLoadArea.transform);
-                        var text = GO.GetComponentInChildren<TMP_Text>();
+                        var entry = Instantiate(menuItem);
+                        entry.transform.SetParent(gameLoadArea.transform);
+                        var text = entry.GetComponentInChildren<TMP_Text>();
                         text.text = game.SaveTime.ToString();
-                        GO.SetActive(true);
+                        entry.SetActive(true);
                     }
                 }
                 loading = false;

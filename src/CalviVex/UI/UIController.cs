@@ -478,9 +478,9 @@ namespace CalviVex.UI
 
             // Set game save location (if cloud save, initialize new save)
             if (savingWrapper.saveLocal)
-                SMS.SNG_local();
+                SMS.StartNewLocalGame();
             else
-                SMS.SNG_remote();
+                SMS.StartNewRemoteGame();
             isPlaying = true;
         }
 
