@@ -176,6 +176,8 @@ public class FlowTests
         Seconds(12);
         OnToLevelTwo();
         Assert.Equal(100, Find<Health>("Zombie1").currentHealth);
+        // The level change's saves land before the restart, as they would before a player quits.
+        RealSeconds(1.1f);
 
         StartAndLogIn();
         Until(() => List().childCount == 11);
