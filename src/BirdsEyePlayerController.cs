@@ -56,19 +56,19 @@ public class BirdsEyePlayerController : MonoBehaviour
 
     void MovementPerformed(InputAction.CallbackContext context)
     {
-        Vector2 cursorPos = context.ReadValue<Vector2>();
-        moveX = cursorPos.x;
-        moveY = cursorPos.y;
+        Vector2 movement = context.ReadValue<Vector2>();
+        moveX = movement.x;
+        moveY = movement.y;
     }
 
     void CameraYawPerformed(InputAction.CallbackContext context)
     {
-        lastYaw = context.ReadValue<float>(); ;
+        lastYaw = context.ReadValue<float>();
     }
 
     void CameraPitchPerformed(InputAction.CallbackContext context)
     {
-        lastPitch = context.ReadValue<float>(); ;
+        lastPitch = context.ReadValue<float>();
     }
 
     void FixedUpdate()

@@ -115,9 +115,9 @@ public class BreakableProp : MonoBehaviour
             foreach (Renderer r in renderers)
             {
                 // Only alpha is replaced; the colour channels are kept.
-                Color col = r.material.GetColor("_BaseColor");
-                Color colLerp = new Color(col.r, col.g, col.b, fadeAmount);
-                r.material.SetColor("_BaseColor", colLerp);
+                Color color = r.material.GetColor("_BaseColor");
+                Color fadedColor = new Color(color.r, color.g, color.b, fadeAmount);
+                r.material.SetColor("_BaseColor", fadedColor);
             }
         }
         // This check runs even before breaking, so a starting alpha of zero or less removes the

@@ -111,9 +111,9 @@ public class BreakableProp2 : MonoBehaviour
             {
                 // Writes _BaseColor, so the material must have that property and support
                 // transparency.
-                Color alpha = renderer.material.GetColor("_BaseColor");
-                Color change = new Color(alpha.r, alpha.g, alpha.b, fadeAmount);
-                renderer.material.SetColor("_BaseColor", change);
+                Color color = renderer.material.GetColor("_BaseColor");
+                Color fadedColor = new Color(color.r, color.g, color.b, fadeAmount);
+                renderer.material.SetColor("_BaseColor", fadedColor);
             }
         }
         // Checked even before breaking, so a model that starts with alpha 0 is removed at once.

@@ -63,10 +63,10 @@ public class ChainAttacker : Attacker
     {
         if (blastEffect)
         {
-            BlastEffect go = Instantiate(blastEffect, transform.position, Quaternion.identity);
+            BlastEffect effect = Instantiate(blastEffect, transform.position, Quaternion.identity);
             if (matchBlastEffectRotation)
             {
-                go.SetInitialRotation(gameObject.transform.rotation);
+                effect.SetInitialRotation(gameObject.transform.rotation);
             }
         }
     }

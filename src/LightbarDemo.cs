@@ -57,11 +57,11 @@ public class LightbarDemo : MonoBehaviour
             }
                
 
-            foreach (Transform obj in rotor)
+            foreach (Transform rotorPart in rotor)
             {
                 // This turns 45 degrees per second times speed about local Y, so the default of 2
                 // gives 90 degrees per second, independent of frame rate.
-                obj.transform.Rotate(0, 45 * speed * Time.deltaTime, 0);
+                rotorPart.Rotate(0, 45 * speed * Time.deltaTime, 0);
             }
         }
 

@@ -9,11 +9,6 @@ public class OutOfBoundsTP : MonoBehaviour
 {
     public Vector3 returnPosition;
 
-    void Start()
-    {
-        Vector3 start = returnPosition;
-    }
-
     /// <summary>
     /// Lets callers change the return point at runtime.
     /// </summary>

@@ -7,11 +7,11 @@ public class PlaySecSound : MonoBehaviour
     [SerializeField]
     AudioClip soundTak;
 
-    AudioSource aSource;
+    AudioSource audioSource;
 
     void Start()
     {
-        aSource = GetComponent<AudioSource>();
+        audioSource = GetComponent<AudioSource>();
     }
 
     /// <summary>
@@ -19,17 +19,17 @@ public class PlaySecSound : MonoBehaviour
     /// </summary>
     bool tick = true;
 
-    void OnTriggerEnter(Collider col)
+    void OnTriggerEnter(Collider other)
     {
         if (tick == true)
         {
             // PlayOneShot layers overlapping sounds instead of cutting them off.
-            aSource.PlayOneShot(soundTick);
+            audioSource.PlayOneShot(soundTick);
             tick = false;
         }
         else
         {
-            aSource.PlayOneShot(soundTak);
+            audioSource.PlayOneShot(soundTak);
             tick = true;
         }
     }

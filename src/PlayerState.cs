@@ -28,7 +28,7 @@ public class PlayerState : MonoBehaviour
         { WeaponType.Shotgun, 15f },
     };
 
-    private Dictionary<WeaponType, CrosshairType> showWeaponCrosshair = new Dictionary<WeaponType, CrosshairType>() {
+    private Dictionary<WeaponType, CrosshairType> weaponCrosshairType = new Dictionary<WeaponType, CrosshairType>() {
         { WeaponType.None, CrosshairType.None },
         { WeaponType.Fist, CrosshairType.Ring },
         { WeaponType.Pistol, CrosshairType.Crosshair },
@@ -77,9 +77,9 @@ public class PlayerState : MonoBehaviour
     /// </summary>
     public CrosshairType GetCurrentWeaponCrosshairType()
     {
-        if (showWeaponCrosshair.ContainsKey(weapon.CurrentWeaponType))
+        if (weaponCrosshairType.ContainsKey(weapon.CurrentWeaponType))
         {
-            return showWeaponCrosshair[weapon.CurrentWeaponType];
+            return weaponCrosshairType[weapon.CurrentWeaponType];
         }
         return CrosshairType.None;
     }

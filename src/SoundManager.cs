@@ -139,7 +139,7 @@ public Dictionary<SoundEffect,string> soundEffectsEnumString = new Dictionary<So
 /// </summary>
 private void CaptureVolumeSettings()
 {
-    //Save the orignal level's of each sound effect for use when changing the sound volume.
+    //Save the original levels of each sound effect for use when changing the sound volume.
     foreach (SoundAssets sound in sounds)
     {
         
@@ -174,7 +174,7 @@ private void CaptureVolumeSettings()
     //how much softer the background music should become when commentary begins.
     public float commentaryDampenFactor = 0.99f;
 
-    private float attinuation = 1.0f;
+    private float attenuation = 1.0f;
 
     private void Awake()
     {
@@ -193,13 +193,11 @@ private void CaptureVolumeSettings()
         // Static and reset by every instance's Awake, including a duplicate about to be destroyed.
         soundTimerDictionary = new Dictionary<string, float>();
 
-        //Iniltizes the sound play and sets it original level.
+        //Initializes the sound play and sets it original level.
         foreach (SoundAssets sound in sounds)
         {
 
             sound.source = gameObject.AddComponent<AudioSource>();
-            // Assigns the new source's spatial blend to itself, so the source keeps its default.
-            sound.source.spatialBlend = sound.source.spatialBlend;
             sound.source.clip = sound.clip;
             sound.source.volume = sound.volume;
             sound.source.loop = sound.loopAudio;
@@ -226,7 +224,7 @@ private void CaptureVolumeSettings()
         
     }
 
-    //Dynamicall change the sound volume based on player input.
+    //Dynamically change the sound volume based on player input.
     private void onSoundSliderChange(){
         // Each category is scaled by master; for example 0.8 effects with 0.5 master gives 0.4.
         soundEffectsVolume = GSM.settings.soundEffectsVolume * GSM.settings.masterVolume;
@@ -241,13 +239,13 @@ private void CaptureVolumeSettings()
         {
             if(sound.audioType == AudioType.MUSIC){
                 // Every type includes the commentary attenuation, which RestoreSound divides out.
-                sound.source.volume = (originalSoundLevels[sound.name] * musicVolume) * attinuation;  
+                sound.source.volume = (originalSoundLevels[sound.name] * musicVolume) * attenuation;  
             }else if(sound.audioType == AudioType.SOUNDEFFECT){
-                sound.source.volume = (originalSoundLevels[sound.name] * soundEffectsVolume) * attinuation; 
+                sound.source.volume = (originalSoundLevels[sound.name] * soundEffectsVolume) * attenuation; 
             }else if(sound.audioType == AudioType.COMMENTARY){
-                sound.source.volume = (originalSoundLevels[sound.name] * commentaryVolume) * attinuation;  
+                sound.source.volume = (originalSoundLevels[sound.name] * commentaryVolume) * attenuation;  
             }else if(sound.audioType == AudioType.LOCAL){
-                sound.source.volume = (originalSoundLevels[sound.name] * soundEffectsVolume) * attinuation; 
+                sound.source.volume = (originalSoundLevels[sound.name] * soundEffectsVolume) * attenuation; 
             }
         }
 
@@ -271,11 +269,11 @@ private void CaptureVolumeSettings()
     {
          if (soundEffect != SoundEffect.None)
         {
-            string index = soundEffectsEnumString[soundEffect];
-            SoundAssets s = Array.Find(sounds, sounds => sounds.name == index);
+            string soundName = soundEffectsEnumString[soundEffect];
+            SoundAssets s = Array.Find(sounds, sound => sound.name == soundName);
             if (s == null)
             {
-                print("SoundAssets " + index + " Not Found!");
+                print("SoundAssets " + soundName + " Not Found!");
                 return;
             }
             s.source.Stop();
@@ -283,11 +281,11 @@ private void CaptureVolumeSettings()
     }
 
     public void PlayMusicTrack(SoundEffect soundEffect){
-        string index = soundEffectsEnumString[soundEffect];
-            SoundAssets s = Array.Find(sounds, sounds => sounds.name == index);
+        string soundName = soundEffectsEnumString[soundEffect];
+            SoundAssets s = Array.Find(sounds, sound => sound.name == soundName);
             if (s == null)
             {
-                print("SoundAssets " + index + " Not Found!");
+                print("SoundAssets " + soundName + " Not Found!");
                 return;
             }
             StartNewMusicTrack(s);
@@ -295,11 +293,11 @@ private void CaptureVolumeSettings()
 
     public void StopMusicTrack(SoundEffect soundEffect)
         {
-        string index = soundEffectsEnumString[soundEffect];
-            SoundAssets s = Array.Find(sounds, sounds => sounds.name == index);
+        string soundName = soundEffectsEnumString[soundEffect];
+            SoundAssets s = Array.Find(sounds, sound => sound.name == soundName);
             if (s == null)
             {
-                print("SoundAssets " + index + " Not Found!");
+                print("SoundAssets " + soundName + " Not Found!");
                 return;
             }
 
@@ -310,7 +308,7 @@ private void CaptureVolumeSettings()
         }
 
     private void Play(string name){
-        SoundAssets s = Array.Find(sounds, sounds => sounds.name == name);
+        SoundAssets s = Array.Find(sounds, sound => sound.name == name);
             if (s == null)
             {
                 Debug.Log("");
@@ -330,7 +328,7 @@ private void CaptureVolumeSettings()
                 PlaySoundEffectTrack(s);
             }else if(s.audioType == AudioType.LOCAL)
             {
-                s.source.volume = (originalSoundLevels[s.name] * soundEffectsVolume) * attinuation;
+                s.source.volume = (originalSoundLevels[s.name] * soundEffectsVolume) * attenuation;
                 s.source.Play();
             }
             
@@ -354,15 +352,14 @@ private void CaptureVolumeSettings()
             return;
         }
         
-        string index = soundEffectsEnumString[soundEffect];
-            SoundAssets s = Array.Find(sounds, sounds => sounds.name == index);
+        string soundName = soundEffectsEnumString[soundEffect];
+            SoundAssets s = Array.Find(sounds, sound => sound.name == soundName);
             if (s == null)
             {
-                print("SoundAssets " + index + " Not Found!");
+                print("SoundAssets " + soundName + " Not Found!");
                 return;
             }
-            float volume = originalSoundLevels[s.name] * commentaryVolume * attinuation;
-            s.source.volume = volume;
+            s.source.volume = originalSoundLevels[s.name] * commentaryVolume * attenuation;
             // Only one commentary plays at a time; a request during another, or at zero volume, is
             // dropped rather than queued.
             if(isCommentaryPlaying == false && commentaryVolume > 0){
@@ -377,7 +374,7 @@ private void CaptureVolumeSettings()
         
         isCommentaryPlaying = true;
         
-        AttinuateSound();
+        AttenuateSound();
         
         sound.source.Play();
         
@@ -395,15 +392,15 @@ private void CaptureVolumeSettings()
 
     }
 
-    private void AttinuateSound()
+    private void AttenuateSound()
     {
         // The factor is applied to every source, including the commentary clip about to play.
-        attinuation = commentaryDampenFactor;
+        attenuation = commentaryDampenFactor;
         foreach (SoundAssets sound in sounds)
         {
             // Multiplies current volumes; a volume set during commentary includes the same factor,
             // so RestoreSound divides every source back to its level.
-            sound.source.volume = sound.source.volume * attinuation;
+            sound.source.volume = sound.source.volume * attenuation;
         }
     }
 
@@ -412,9 +409,9 @@ private void CaptureVolumeSettings()
         foreach (SoundAssets sound in sounds)
         {
             // Divides by the same factor used to dim; with 0.99 a level of 0.495 returns to 0.5.
-            sound.source.volume = sound.source.volume / attinuation;
+            sound.source.volume = sound.source.volume / attenuation;
         }
-        attinuation = 1.0f;
+        attenuation = 1.0f;
     }
 
     public void PlaySoundEffectTrack(SoundAssets sound){
@@ -432,7 +429,7 @@ private void CaptureVolumeSettings()
             return;
         }
 
-        float volume = originalSoundLevels[soundSource.name] * soundEffectsVolume * attinuation;
+        float volume = originalSoundLevels[soundSource.name] * soundEffectsVolume * attenuation;
         currentPlayList[soundSource.name] = true;
 
         StartCoroutine(PlayEffect(soundSource, volume));
@@ -444,7 +441,7 @@ private void CaptureVolumeSettings()
         soundSource.source.volume = volume;
         soundSource.source.Play();
 
-        //The transaltion code has no idea on which frame playAsset gets called so we need to wait for the sound to finish playing before we mark the song as played.
+        //The translation code has no idea on which frame playAsset gets called so we need to wait for the sound to finish playing before we mark the song as played.
         while (soundSource.source.isPlaying)
         {
             yield return null;
@@ -457,7 +454,7 @@ private void CaptureVolumeSettings()
 
     public void Stop(string name){ 
 
-        SoundAssets s = Array.Find(sounds, sounds => sounds.name == name);
+        SoundAssets s = Array.Find(sounds, sound => sound.name == name);
             if (s == null)
             {
                 print("Sound Asset " + name +" not found");

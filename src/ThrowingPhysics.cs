@@ -11,16 +11,16 @@ public class ThrowingPhysics : MonoBehaviour
     public Vector3 InitialVelocityCalculationWithConstantHeight(Vector3 startingPosition, Vector3 endingPosition){
         // Time to fall from the apex, from h = g t^2 / 2; with apexHeight 5 and g 9.81 this is
         // about 1.01 seconds.
-        float heightSquared = Mathf.Sqrt(2.0f * apexHeight / Physics.gravity.magnitude); //height = 1/2 * t^2
+        float fallTime = Mathf.Sqrt(2.0f * apexHeight / Physics.gravity.magnitude); //height = 1/2 * t^2
         // Ascent and descent take equal time, so the arc ignores any height difference between
         // start and end.
-        float flighttime = 2 * heightSquared;
-        float initialZ = (endingPosition.x - startingPosition.x)/flighttime;
+        float flightTime = 2 * fallTime;
+        float initialX = (endingPosition.x - startingPosition.x)/flightTime;
         // Vertical speed that reaches zero at the apex: g times half the flight time, about 9.9
         // for the defaults.
-        float initialY = Physics.gravity.magnitude * (flighttime/2);
-        float initialX = (endingPosition.z - startingPosition.z)/flighttime;
-        return new Vector3(initialZ, initialY, initialX);
+        float initialY = Physics.gravity.magnitude * (flightTime/2);
+        float initialZ = (endingPosition.z - startingPosition.z)/flightTime;
+        return new Vector3(initialX, initialY, initialZ);
     }
     public Vector3 InitialVelocityCalculation(Vector3 startingPosition, Vector3 endingPosition) 
     {
@@ -42,20 +42,20 @@ public class ThrowingPhysics : MonoBehaviour
 
         // Heading angle in the ground plane; for a left-side target it is mirrored to the other
         // half circle.
-        float sinTheta = Mathf.Asin((endingPosition.z-startingPosition.z)/distanceXZ);
+        float heading = Mathf.Asin((endingPosition.z-startingPosition.z)/distanceXZ);
         if(endingPosition.x < startingPosition.x)
         {
-            sinTheta = 180 * Mathf.Deg2Rad - sinTheta;
+            heading = 180 * Mathf.Deg2Rad - heading;
         }
         
         // Solves for the launch elevation angle at fixed speed and returns it in radians.
         float phi = NewtonMethod(height,distanceXZ, maxVelocity);
         
-        float localVz = maxVelocity * Mathf.Cos(phi) * Mathf.Cos(sinTheta);
+        float localVx = maxVelocity * Mathf.Cos(phi) * Mathf.Cos(heading);
         float localVy = maxVelocity * Mathf.Sin(phi);
-        float localVx = maxVelocity * Mathf.Cos(phi) * Mathf.Sin(sinTheta);
+        float localVz = maxVelocity * Mathf.Cos(phi) * Mathf.Sin(heading);
         
-        return new Vector3( localVz, localVy, localVx );
+        return new Vector3( localVx, localVy, localVz );
     }
 
     private float NewtonMethod(float h, float d, float v)
@@ -67,7 +67,7 @@ public class ThrowingPhysics : MonoBehaviour
         {
             // Zero when the angle makes a throw at speed v cover distance d while rising h.
             double f = (h * v * v * Mathf.Pow(Mathf.Cos(theta),2)) - (v * v * d * Mathf.Sin(theta)*Mathf.Cos(theta)) + ((1.0/2.0) * g * d * d);
-            float derivative = (float)(-2 * h * v * v * Mathf.Sin(theta) * Mathf.Cos(theta)) - (v * v * d * Mathf.Pow(Mathf.Cos(theta),2)) + (v * v * d * Mathf.Pow(Mathf.Sin(theta),2));
+            float derivative = (-2 * h * v * v * Mathf.Sin(theta) * Mathf.Cos(theta)) - (v * v * d * Mathf.Pow(Mathf.Cos(theta),2)) + (v * v * d * Mathf.Pow(Mathf.Sin(theta),2));
             theta = (float)(theta - f / derivative);
         }
         return theta;

@@ -94,10 +94,8 @@ public class TutorialQueue : MonoBehaviour
             currentAction();
         }
 
-        string subtitle = bundle.subtitle;
-
         GSM.soundManager.PlayCommentary(currentSoundEffect);
-        subtitleText.text = subtitle;
+        subtitleText.text = bundle.subtitle;
 
         // The subtitle stays up for the whole duration no matter how long the sound lasts.
         yield return new WaitForSeconds(currentDuration);

@@ -14,7 +14,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1, spatialBlend;
+        public float volume = 1;
         public bool loop, playOnAwake = true;
         [NonSerialized] float startedAt = -1;
         /// <summary>Stand-in record of the clips played with PlayOneShot, oldest first.</summary>
