@@ -150,7 +150,7 @@ public class Boss3Controller : MonoBehaviour
         {
             healthBar.gameObject.SetActive(false);
             isDead = true;
-            ffDeath();
+            FastForwardDeath();
         }
     }
 
@@ -200,8 +200,8 @@ public class Boss3Controller : MonoBehaviour
 
     private void UpdateHealthBar()
     {
-        // Casts avoid integer division; e.g. 30 of 120 health gives a slider value of 0.25.
-        healthBar.value = (float)health.currentHealth / (float)health.maxHealth;
+        // The cast avoids integer division; e.g. 30 of 120 health gives a slider value of 0.25.
+        healthBar.value = (float)health.currentHealth / health.maxHealth;
     }
 
     private void myOccupantActivateListener(GameObject occupant)
@@ -621,15 +621,15 @@ public class Boss3Controller : MonoBehaviour
 
     public void FireSmokeWeapon()
     {
-        GameObject tempBullet = Instantiate(greenWeaponAttack, greenWeaponSpawnPoint.position, Quaternion.identity, transform.parent);
+        GameObject smoke = Instantiate(greenWeaponAttack, greenWeaponSpawnPoint.position, Quaternion.identity, transform.parent);
         // The smoke is turned to face backwards from the spawn point.
-        tempBullet.transform.forward = -greenWeaponSpawnPoint.forward;
-        tempBullet.GetComponent<ParticleSystem>().Play();
+        smoke.transform.forward = -greenWeaponSpawnPoint.forward;
+        smoke.GetComponent<ParticleSystem>().Play();
         // This removes the whole smoke object after 5 s.
-        Destroy(tempBullet, 5f);
+        Destroy(smoke, 5f);
     }
 
-    public void ffDeath()
+    public void FastForwardDeath()
     {
         // Jumps to the end of the die clip on layer 0, so the dead pose shows with no animation.
         animator.Play("die", 0, 1.0f);

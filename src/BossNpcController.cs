@@ -81,7 +81,7 @@ public class BossNpcController : MonoBehaviour
     public State currentState;
     public State previousState;
 
-    new public Dictionary<string, State> allStates;
+    public Dictionary<string, State> allStates;
 
     #region RequiredComponents
     [HideInInspector]
@@ -161,7 +161,7 @@ public class BossNpcController : MonoBehaviour
         {
             healthBar.gameObject.SetActive(false);
             isDead = true;
-            ffDeath();
+            FastForwardDeath();
         }
 
     }
@@ -263,7 +263,7 @@ public class BossNpcController : MonoBehaviour
         }
     }
 
-    public void ffDeath()
+    public void FastForwardDeath()
     {
         // Normalized time 1 jumps straight to the end of the death clip with no animation played.
         animator.Play("die", 0, 1);
@@ -335,9 +335,9 @@ public class BossNpcController : MonoBehaviour
 
     void UpdateHealthBar()
     {
-        // Casts to float so the ratio lands in 0..1 for the slider. For example, 30 of 120 gives
+        // Casting to float makes the ratio land in 0..1 for the slider. For example, 30 of 120 gives
         // 0.25.
-        healthBar.value = (float)health.currentHealth / (float)health.maxHealth;
+        healthBar.value = (float)health.currentHealth / health.maxHealth;
     }
 
     private void Update()
@@ -525,9 +525,9 @@ public class BossNpcController : MonoBehaviour
 
     public void PlayDeathParticle()
     {
-        ParticleSystem hitEffect = Instantiate(dieParticle, transform.position + new Vector3(0, 1.5f,0) + 2*transform.forward + transform.up, Quaternion.identity);
-        hitEffect.Play();
-        Destroy(hitEffect.gameObject, 5);
+        ParticleSystem deathEffect = Instantiate(dieParticle, transform.position + new Vector3(0, 1.5f,0) + 2*transform.forward + transform.up, Quaternion.identity);
+        deathEffect.Play();
+        Destroy(deathEffect.gameObject, 5);
     }
 
     public float GetHealth()

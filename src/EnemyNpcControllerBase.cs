@@ -93,7 +93,7 @@ public class EnemyNpcControllerBase : MonoBehaviour
     {
       healthBar.gameObject.SetActive(false);
       isDead = true;
-      ffDeath();
+      FastForwardDeath();
     }
 
     // When a scene loads, NPCs with no health are put back into the dead pose.
@@ -107,7 +107,7 @@ public class EnemyNpcControllerBase : MonoBehaviour
       if (healthBar != null)
         healthBar.gameObject.SetActive(false);
       isDead = true;
-      ffDeath();
+      FastForwardDeath();
     }
   }
 
@@ -184,7 +184,7 @@ public class EnemyNpcControllerBase : MonoBehaviour
     if (!isTransitioned && !isDead)
     {
       // NPCs that are already transitioned or dead skip this. TransitionToZombie builds the states
-      // itself, and dead NPCs keep the pose set by ffDeath.
+      // itself, and dead NPCs keep the pose set by FastForwardDeath.
       InitializeStates();
       currentState = allStates["idle"];
     }
@@ -238,7 +238,7 @@ public class EnemyNpcControllerBase : MonoBehaviour
   // when objects are first created, the health is set to zero so that the NPC is completely dead (used for friendlies)
   // this is a special call that still allows the NPC to animate dying
   // DO NOT CALL FOR LIVING OBJECTS UNDER ANY CIRCUMSTANCE!  THE CODE BASE SHOULD PREVENT THIS
-  public void ffDeath()
+  public void FastForwardDeath()
   {
     if (animator == null)
       return;
@@ -572,7 +572,7 @@ public class EnemyNpcControllerBase : MonoBehaviour
   public void StartDeath()
   {
     isDead = true;
-    // The agent can already be disabled (for example by ffDeath), so isStopped is only set while
+    // The agent can already be disabled (for example by FastForwardDeath), so isStopped is only set while
     // it is enabled.
     if (agent.enabled)
       agent.isStopped = true;

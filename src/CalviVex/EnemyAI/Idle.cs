@@ -28,11 +28,11 @@ namespace CalviVex.EnemyAI
 
         public override State UpdateState()
         {
-            // Health at or below zero calls ffDeath before switching to die, so an enemy killed
+            // Health at or below zero calls FastForwardDeath before switching to die, so an enemy killed
             // while idle still goes through that call.
             if (NPC.GetHealth() <= 0)
             {
-                NPC.ffDeath();
+                NPC.FastForwardDeath();
                 return die;
             }
 

@@ -151,13 +151,12 @@ namespace CalviVex.EnemyBoss3AI
 
 		public void CheckForAttackExit()
 		{
-			// Player health as a fraction of max; the casts avoid integer division, which would
+			// Player health as a fraction of max; the cast avoids integer division, which would
 			// give 0 for any value below max.
-			float health = (float)this.NPC.GSM.playerState.health.currentHealth/(float)this.NPC.GSM.playerState.health.maxHealth;
-			float tempHealth = NPC.GetHealthPercentage();
+			float playerHealthPercentage = (float)this.NPC.GSM.playerState.health.currentHealth/this.NPC.GSM.playerState.health.maxHealth;
 			// While agitated and the player is above half health, the attack-3 range is used;
 			// otherwise the longer of the attack-1 and attack-2 ranges.
-			if (NPC.isAggitated && health > 0.5)
+			if (NPC.isAggitated && playerHealthPercentage > 0.5)
 			{
 				this.minAttackDistance = NPC.minAttack3Distance;
 			}

@@ -23,8 +23,8 @@ namespace CalviVex.EnemyBoss3AI
 		{
 			if (NPC.GetHealth() <= 0)
 			{
-				// ffDeath runs before the hand-over to die.
-				NPC.ffDeath();
+				// FastForwardDeath runs before the hand-over to die.
+				NPC.FastForwardDeath();
 				return die;
 			}
 			else if (NPC.isActivated)

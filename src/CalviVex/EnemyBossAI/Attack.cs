@@ -47,8 +47,8 @@ namespace CalviVex.EnemyBossAI
 
             if (bossType == (int)Boss.Type.BOSS2)
             {
-                Boss2Controller localNPC = (Boss2Controller)NPC;
-                playerBezerkHealthTheshold = localNPC.playerBezerkHealthTheshold;
+                Boss2Controller boss2 = (Boss2Controller)NPC;
+                playerBezerkHealthTheshold = boss2.playerBezerkHealthTheshold;
             }
 
         }
@@ -167,14 +167,13 @@ namespace CalviVex.EnemyBossAI
             }
             else if (bossType == (int)Boss.Type.BOSS2)
             {
-                float playerHealthPercentage = (float)NPC.GSM.playerState.health.currentHealth / (float)NPC.GSM.playerState.health.maxHealth;
-                float bossHealthPercentage = NPC.GetHealthPercentage();
-                Boss2Controller localNPC = (Boss2Controller)NPC;
+                float playerHealthPercentage = (float)NPC.GSM.playerState.health.currentHealth / NPC.GSM.playerState.health.maxHealth;
+                Boss2Controller boss2 = (Boss2Controller)NPC;
 
                 if ((NPC.isAggitated) && (playerHealthPercentage > playerBezerkHealthTheshold))
                 {
                     attackType = 2;
-                    minAttackDistance = localNPC.minAttack3Distance;
+                    minAttackDistance = boss2.minAttack3Distance;
                     return;
                 }
 
@@ -183,25 +182,24 @@ namespace CalviVex.EnemyBossAI
                 if (rand == 1)
                 {
                     attackType = 1;
-                    minAttackDistance = localNPC.minAttack2Distance;
+                    minAttackDistance = boss2.minAttack2Distance;
                 }
                 if (rand == 0)
                 {
                     attackType = 0;
-                    minAttackDistance = localNPC.minAttack1Distance;
+                    minAttackDistance = boss2.minAttack1Distance;
                 }
             }
             else if (bossType == (int)Boss.Type.BOSS3)
             {
-                float playerHealthPercentage = (float)NPC.GSM.playerState.health.currentHealth / (float)NPC.GSM.playerState.health.maxHealth;
-                float bossHealthPercentage = NPC.GetHealthPercentage();
-                Boss2Controller localNPC = (Boss2Controller)NPC;
+                float playerHealthPercentage = (float)NPC.GSM.playerState.health.currentHealth / NPC.GSM.playerState.health.maxHealth;
+                Boss2Controller boss2 = (Boss2Controller)NPC;
 
                 // BOSS3 uses a fixed player health threshold of 0.5.
                 if ((NPC.isAggitated) && (playerHealthPercentage > 0.5))
                 {
                     attackType = 2;
-                    minAttackDistance = localNPC.minAttack3Distance;
+                    minAttackDistance = boss2.minAttack3Distance;
                     return;
                 }
 
@@ -210,12 +208,12 @@ namespace CalviVex.EnemyBossAI
                 if (rand == 1)
                 {
                     attackType = 1;
-                    minAttackDistance = localNPC.minAttack2Distance;
+                    minAttackDistance = boss2.minAttack2Distance;
                 }
                 if (rand == 0)
                 {
                     attackType = 0;
-                    minAttackDistance = localNPC.minAttack1Distance;
+                    minAttackDistance = boss2.minAttack1Distance;
                 }
 
             }
@@ -236,16 +234,16 @@ namespace CalviVex.EnemyBossAI
             {
                 if (bossType == (int)Boss.Type.BOSS2)
                 {
-                    Boss2Controller localNPC = (Boss2Controller)NPC;
-                    localNPC.StartAttack2();
+                    Boss2Controller boss2 = (Boss2Controller)NPC;
+                    boss2.StartAttack2();
                 }  
             }
             else if (attackType == (int)Boss2Attack.Attack3)
             {
                 if (bossType == (int)Boss.Type.BOSS2 || bossType == (int)Boss.Type.BOSS3)
                 {
-                    Boss2Controller localNPC = (Boss2Controller)NPC;
-                    localNPC.StartAttack3();
+                    Boss2Controller boss2 = (Boss2Controller)NPC;
+                    boss2.StartAttack3();
                 }
             }
 

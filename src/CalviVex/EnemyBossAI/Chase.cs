@@ -55,8 +55,8 @@ namespace CalviVex.EnemyBossAI
             // a Boss2Controller.
             if (bossType == (int)Boss.Type.BOSS2)
             {
-                Boss2Controller localNPC = (Boss2Controller)NPC;
-                playerBezerkHealthTheshold = localNPC.playerBezerkHealthTheshold;
+                Boss2Controller boss2 = (Boss2Controller)NPC;
+                playerBezerkHealthTheshold = boss2.playerBezerkHealthTheshold;
             }
         }
 
@@ -153,25 +153,24 @@ namespace CalviVex.EnemyBossAI
             }
             if (bossType == (int)Boss.Type.BOSS2)
             {
-                // The casts give a fraction: 30 of 100 gives 0.3 rather than an integer result.
-                float playerHealthPercentage = (float)NPC.GSM.playerState.health.currentHealth / (float)NPC.GSM.playerState.health.maxHealth;
-                float bossHealthPercentage = NPC.GetHealthPercentage();
-                Boss2Controller localNPC = (Boss2Controller)NPC;
+                // The cast gives a fraction: 30 of 100 gives 0.3 rather than an integer result.
+                float playerHealthPercentage = (float)NPC.GSM.playerState.health.currentHealth / NPC.GSM.playerState.health.maxHealth;
+                Boss2Controller boss2 = (Boss2Controller)NPC;
 
                 if ((NPC.isAggitated) && (playerHealthPercentage > playerBezerkHealthTheshold))
                 {
                     
-                    minAttackDistance = localNPC.minAttack3Distance;
+                    minAttackDistance = boss2.minAttack3Distance;
                     return;
                 }
 
-                if (localNPC.minAttack2Distance > localNPC.minAttack1Distance)
+                if (boss2.minAttack2Distance > boss2.minAttack1Distance)
                 {
-                    minAttackDistance = localNPC.minAttack2Distance;
+                    minAttackDistance = boss2.minAttack2Distance;
                 }
                 else
                 {
-                    minAttackDistance = localNPC.minAttack1Distance;
+                    minAttackDistance = boss2.minAttack1Distance;
                 }
 
             }

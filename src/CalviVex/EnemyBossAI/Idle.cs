@@ -29,10 +29,10 @@ namespace CalviVex.EnemyBossAI
 
         public override State UpdateState()
         {
-            // Health at or below zero calls ffDeath before switching to die.
+            // Health at or below zero calls FastForwardDeath before switching to die.
             if (NPC.GetHealth() <= 0)
             {
-                NPC.ffDeath();
+                NPC.FastForwardDeath();
                 return die;
             }
 

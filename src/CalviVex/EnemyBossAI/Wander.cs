@@ -16,7 +16,6 @@ namespace CalviVex.EnemyBossAI
         DateTime lastStateChangeTime;
         State chase;
         State die;
-        float rand;
 
         RoomManager RSM;
         List<Room> rooms;
