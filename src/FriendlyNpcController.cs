@@ -182,10 +182,10 @@ public class FriendlyNpcController : MonoBehaviour
             return;
         }
 
-        float cH = health.currentHealth;
-        float maxH = health.maxHealth;
+        float currentHealth = health.currentHealth;
+        float maxHealth = health.maxHealth;
         // Both values are cast to float first, so integer division cannot collapse the ratio to 0.
-        float percentH = cH / maxH;
+        float healthPercentage = currentHealth / maxHealth;
 
         // friendlyVarient picks which material slot holds the skin; a slot past the end is
         // silently ignored.
@@ -194,7 +194,7 @@ public class FriendlyNpcController : MonoBehaviour
         //Gradiant Colors to show damage
 
         //Above 90% health -> Full Skin
-        if (percentH > .9f)
+        if (healthPercentage > .9f)
         {
             // Each band shows its tone at once, and currentSkinColor records it.
             skin.materials[friendlyVarient].color = skinTones[0];
@@ -204,7 +204,7 @@ public class FriendlyNpcController : MonoBehaviour
         }
 
         //Above 80% health -> 80% Skin
-        else if (percentH > .8f)
+        else if (healthPercentage > .8f)
         {
             skin.materials[friendlyVarient].color = skinTones[1];
             currentSkinColor = skinTones[1];
@@ -212,7 +212,7 @@ public class FriendlyNpcController : MonoBehaviour
         }
 
         //Above 60% Health -> 60% Skin
-        else if (percentH > .6f)
+        else if (healthPercentage > .6f)
         {
             skin.materials[friendlyVarient].color = skinTones[2];
             currentSkinColor = skinTones[2];
@@ -220,7 +220,7 @@ public class FriendlyNpcController : MonoBehaviour
         }
 
         //Above 40% Health -> 40% Skin
-        else if (percentH > .4f)
+        else if (healthPercentage > .4f)
         {
             skin.materials[friendlyVarient].color = skinTones[3];
             currentSkinColor = skinTones[3];
@@ -228,7 +228,7 @@ public class FriendlyNpcController : MonoBehaviour
         }
 
         // Above 20% -> Start Changing
-        else if (percentH > .2f)
+        else if (healthPercentage > .2f)
         {
             // Fumes start once health is at or below 40% and stop again if healing lifts it back
             // above that.
@@ -344,16 +344,16 @@ public class FriendlyNpcController : MonoBehaviour
     public void StartDancing()
     {
         // Range with int arguments excludes the upper bound, so DanceType is 0 or 1.
-        int rng = UnityEngine.Random.Range(0, 2);
+        int danceType = UnityEngine.Random.Range(0, 2);
         animator.SetTrigger("Dance");
-        animator.SetInteger("DanceType", rng);
+        animator.SetInteger("DanceType", danceType);
         animator.speed = 1f;        
     }
 
     private void UpdateHealthBar()
     {
         // calculate the value
-        float percentageOfMaxHealth = (float)health.currentHealth / (float)health.maxHealth;
+        float percentageOfMaxHealth = (float)health.currentHealth / health.maxHealth;
         healthBar.value = percentageOfMaxHealth;
     }
 

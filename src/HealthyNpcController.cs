@@ -214,22 +214,22 @@ public class HealthyNpcController : MonoBehaviour
 
         Vector3 rightForward = Quaternion.AngleAxis(25, new Vector3(0, 1, 0)) * transform.forward;
         Vector3 leftForward = Quaternion.AngleAxis(-25, new Vector3(0, 1, 0)) * transform.forward;
-        RaycastHit forward;
-        bool foward = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), transform.forward, out forward, 10f, layerMask);
-        RaycastHit pointR;
-        bool pointForwardR = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), rightForward, out pointR, 7f, layerMask);
-        RaycastHit pointL;
-        bool pointForwardL = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), leftForward, out pointL, 7f, layerMask);
+        RaycastHit forwardHit;
+        bool isForwardBlocked = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), transform.forward, out forwardHit, 10f, layerMask);
+        RaycastHit rightHit;
+        bool isRightForwardBlocked = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), rightForward, out rightHit, 7f, layerMask);
+        RaycastHit leftHit;
+        bool isLeftForwardBlocked = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), leftForward, out leftHit, 7f, layerMask);
 
         // Blocked ahead and on both diagonals means the way is closed, so it turns around.
-        if (foward && pointForwardL && pointForwardR)
+        if (isForwardBlocked && isLeftForwardBlocked && isRightForwardBlocked)
         {
             TurnCharacter(180);
         }
-        else if (foward && pointForwardL)
+        else if (isForwardBlocked && isLeftForwardBlocked)
         {
             // Obstacle more than 7 units ahead gives a gentle 5 degree turn; nearer gives 10.
-            if (forward.distance > 7f)
+            if (forwardHit.distance > 7f)
             {
                 TurnCharacter(5);
             }
@@ -239,9 +239,9 @@ public class HealthyNpcController : MonoBehaviour
             }
             lastTurn = System.DateTime.Now;
         }
-        else if (foward && pointForwardR)
+        else if (isForwardBlocked && isRightForwardBlocked)
         {
-            if (forward.distance > 7f)
+            if (forwardHit.distance > 7f)
             {
                 TurnCharacter(-5);
             }
@@ -251,13 +251,13 @@ public class HealthyNpcController : MonoBehaviour
             }
             lastTurn = System.DateTime.Now;
         }
-        else if (pointForwardR)
+        else if (isRightForwardBlocked)
         {
             //Hanlde if collison on either side
-            bool pointRight = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), transform.right, out pointR, 5f, layerMask);
-            if (pointRight)
+            bool isRightBlocked = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), transform.right, out rightHit, 5f, layerMask);
+            if (isRightBlocked)
             {
-                if (pointR.distance < 3f)
+                if (rightHit.distance < 3f)
                 {
                     // Turn, step, turn back: sidesteps away from the obstacle while keeping the
                     // heading.
@@ -271,12 +271,12 @@ public class HealthyNpcController : MonoBehaviour
                 }
             }
         }
-        else if (pointForwardL)
+        else if (isLeftForwardBlocked)
         {
-            bool pointLeft = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), -transform.right, out pointL, 5f, layerMask);
-            if (pointLeft)
+            bool isLeftBlocked = Physics.Raycast(transform.position + new Vector3(0, 0.5f, 0), -transform.right, out leftHit, 5f, layerMask);
+            if (isLeftBlocked)
             {
-                if (pointL.distance < 3f)
+                if (leftHit.distance < 3f)
                 {
                     TurnCharacter(10);
                     agent.Move(transform.forward * walkVelocity * Time.deltaTime);
@@ -421,8 +421,8 @@ public class HealthyNpcController : MonoBehaviour
     //When collison detected rotate on its Y axis by the given degrees
     private void TurnCharacter(int rotation)
     {
-        Vector3 vel = new Vector3(0, rotation, 0);
-        transform.Rotate(vel);
+        Vector3 turn = new Vector3(0, rotation, 0);
+        transform.Rotate(turn);
     }
 
     /// <summary>
@@ -453,8 +453,8 @@ public class HealthyNpcController : MonoBehaviour
             } else if(action > 50)
             {
                 //Turn
-                float changeTo = Random.Range(-180, 180);
-                TurnRandom((int)changeTo);
+                int changeTo = Random.Range(-180, 180);
+                TurnRandom(changeTo);
             }
             
             lastTurn = System.DateTime.Now;

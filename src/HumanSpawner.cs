@@ -19,7 +19,6 @@ public class HumanSpawner : MonoBehaviour
     
     private bool isActivated;
     private DateTime lastSpawnEvent;
-    private bool test;
     private GameSystemManager GSM;
     private LevelSystemManager LSM;
     private RoomManager RSM;
@@ -27,7 +26,6 @@ public class HumanSpawner : MonoBehaviour
     private void Awake()
     {
         lastSpawnEvent = DateTime.Now.AddSeconds(-2);
-        test = true;
         GSM = FindObjectOfType<GameSystemManager>();
         LSM = FindObjectOfType<LevelSystemManager>();
         RSM = FindObjectOfType<RoomManager>();
@@ -80,8 +78,8 @@ public class HumanSpawner : MonoBehaviour
                 {
                     // The integer Range excludes its max, giving 0–4. friendlyPrefabs needs at
                     // least 5 entries, and only the first 5 are used.
-                    var randInd = Random.Range(0, 5);
-                    var agent = Instantiate(friendlyPrefabs[randInd], spawnPoint.transform.position, Quaternion.identity);
+                    var prefabIndex = Random.Range(0, 5);
+                    var agent = Instantiate(friendlyPrefabs[prefabIndex], spawnPoint.transform.position, Quaternion.identity);
 
                     StartCoroutine(StartWalk(agent));
                 }
@@ -94,8 +92,8 @@ public class HumanSpawner : MonoBehaviour
     {
         yield return new WaitForSeconds(.25f);
         // Gives 0–9, so beginWanderPoints needs at least 10 entries.
-        var beginWanderPoint = Random.Range(0, 10);
-        agent.GetComponent<FriendlyNpcController>().SpawnHandler(beginWanderPoints[beginWanderPoint].transform.position, 1);
+        var wanderPointIndex = Random.Range(0, 10);
+        agent.GetComponent<FriendlyNpcController>().SpawnHandler(beginWanderPoints[wanderPointIndex].transform.position, 1);
         // Leaves a percentage of current health, rolled from the tier's starting health in force
         // when the coroutine resumes. Example: 100 health and a roll of 60 leaves 60. The max is
         // never rolled, and min == max == 100 keeps all health.

@@ -210,9 +210,9 @@ public class Room : MonoBehaviour
         Debug.Log(output);
     }
 
-    private string GetLayerOccupantNames(string layermessage, LayerMask layer)
+    private string GetLayerOccupantNames(string label, LayerMask layer)
     {
-        string output = layermessage;
+        string output = label;
         foreach (GameObject occupant in occupants[layer])
         {
             output += " " + occupant.name;

@@ -101,7 +101,7 @@ namespace CalviVex.FriendlyAI
             }
 
             Room myRoom = RSM.GetMyRooms(NPC.gameObject)[0];
-            float fewestZem = float.PositiveInfinity;
+            float fewestZombies = float.PositiveInfinity;
             Room destinationRoom = null;
             // Ties keep the first room found, since only a strictly smaller zombie count replaces
             // the pick.
@@ -109,11 +109,11 @@ namespace CalviVex.FriendlyAI
             {
                 if(room != myRoom)
                 {
-                    List<Room> temp = new List<Room>();
-                    temp.Add(room);
-                    if (RSM.GetZombiesInRooms(temp).Count < fewestZem)
+                    List<Room> singleRoom = new List<Room>();
+                    singleRoom.Add(room);
+                    if (RSM.GetZombiesInRooms(singleRoom).Count < fewestZombies)
                     {
-                        fewestZem = RSM.GetZombiesInRooms(temp).Count;
+                        fewestZombies = RSM.GetZombiesInRooms(singleRoom).Count;
                         destinationRoom = room;
                     }
                 }
