@@ -100,7 +100,7 @@ public class EnemyNpcControllerBase : MonoBehaviour
     SceneManager.sceneLoaded += onSceneChange;
   }
 
-  void onSceneChange(Scene arg0, LoadSceneMode arg1)
+  void onSceneChange(Scene scene, LoadSceneMode mode)
   {
     if (health.currentHealth <= 0)
     {
@@ -145,18 +145,18 @@ public class EnemyNpcControllerBase : MonoBehaviour
   }
 
 
-  void myZombieAttractSourceListener(AttractSource obj)
+  void myZombieAttractSourceListener(AttractSource attractSource)
   {
     // if this is currently a dead zombie, no need to react, if this is a human being incited, ignore (since this should only apply to enemies)
     if (isDead)
     {
       return;
     }
-    attractorTime = obj.duration;
+    attractorTime = attractSource.duration;
     // if this NPC is within the Attractor's radius, it should also look for food (keep in mind all zombies including offscreen in adjacent rooms are notified)
-    if (Vector3.Distance(transform.position, obj.position) < obj.radius)
+    if (Vector3.Distance(transform.position, attractSource.position) < attractSource.radius)
     {
-      attractPoint = obj.position;
+      attractPoint = attractSource.position;
       // Idle, hit and attract are not used as return states. The NPC returns to wander after the
       // attractor instead.
       if (currentState == allStates["idle"] || currentState == allStates["hit"] ||currentState == allStates["attract"])
@@ -373,54 +373,54 @@ public class EnemyNpcControllerBase : MonoBehaviour
   private void InitializeStates()
   {
     // Initialize State Variables
-    Idle state1 = new CalviVex.EnemyAI.Idle();
-    Wander state2 = new CalviVex.EnemyAI.Wander();
-    Chase state3 = new CalviVex.EnemyAI.Chase();
-    Eat state4 = new CalviVex.EnemyAI.Eat();
-    Attack state5 = new CalviVex.EnemyAI.Attack();
-    Hit state6 = new CalviVex.EnemyAI.Hit();
-    Transition state7 = new CalviVex.EnemyAI.Transition();
-    Die state8 = new CalviVex.EnemyAI.Die();
-    ZombieFood state9 = new CalviVex.EnemyAI.ZombieFood();
-    ChaseFood state10 = new CalviVex.EnemyAI.ChaseFood();
-    GlobalTransition state11 = new CalviVex.EnemyAI.GlobalTransition();
-    FleeFromObject state12 = new CalviVex.EnemyAI.FleeFromObject();
-    EatPlayer state13 = new CalviVex.EnemyAI.EatPlayer();
-    Attractor state14 = new CalviVex.EnemyAI.Attractor();
+    Idle idleState = new Idle();
+    Wander wanderState = new Wander();
+    Chase chaseState = new Chase();
+    Eat eatState = new Eat();
+    Attack attackState = new Attack();
+    Hit hitState = new Hit();
+    Transition transitionState = new Transition();
+    Die dieState = new Die();
+    ZombieFood zombieFoodState = new ZombieFood();
+    ChaseFood chaseFoodState = new ChaseFood();
+    GlobalTransition globalTransitionState = new GlobalTransition();
+    FleeFromObject fleeFromObjectState = new FleeFromObject();
+    EatPlayer eatPlayerState = new EatPlayer();
+    Attractor attractorState = new Attractor();
 
     // Setup dictionary of states
-    allStates["idle"] = state1;
-    allStates["wander"] = state2;
-    allStates["chase"] = state3;
-    allStates["eat"] = state4;
-    allStates["attack"] = state5;
-    allStates["hit"] = state6;
-    allStates["transition"] = state7;
-    allStates["die"] = state8;
-    allStates["food"] = state9;
-    allStates["chasefood"] = state10;
-    allStates["globalTransition"] = state11;
-    allStates["fleeFromObject"] = state12;
-    allStates["eatPlayer"] = state13;
-    allStates["attract"] = state14;
+    allStates["idle"] = idleState;
+    allStates["wander"] = wanderState;
+    allStates["chase"] = chaseState;
+    allStates["eat"] = eatState;
+    allStates["attack"] = attackState;
+    allStates["hit"] = hitState;
+    allStates["transition"] = transitionState;
+    allStates["die"] = dieState;
+    allStates["food"] = zombieFoodState;
+    allStates["chasefood"] = chaseFoodState;
+    allStates["globalTransition"] = globalTransitionState;
+    allStates["fleeFromObject"] = fleeFromObjectState;
+    allStates["eatPlayer"] = eatPlayerState;
+    allStates["attract"] = attractorState;
 
     // Initialize states
-    state1.Init(this);
-    state2.Init(this);
-    state3.Init(this);
-    state4.Init(this);
-    state5.Init(this);
-    state6.Init(this);
-    state7.Init(this);
-    state8.Init(this);
+    idleState.Init(this);
+    wanderState.Init(this);
+    chaseState.Init(this);
+    eatState.Init(this);
+    attackState.Init(this);
+    hitState.Init(this);
+    transitionState.Init(this);
+    dieState.Init(this);
     // Each state is initialised with this controller before the machine runs. The order between
     // states is not relied on here.
-    state10.Init(this);
-    state9.Init(this);
-    state11.Init(this);
-    state12.Init(this);
-    state13.Init(this);
-    state14.Init(this);
+    chaseFoodState.Init(this);
+    zombieFoodState.Init(this);
+    globalTransitionState.Init(this);
+    fleeFromObjectState.Init(this);
+    eatPlayerState.Init(this);
+    attractorState.Init(this);
   }
 
   private void StateChangeHandler(State stateTransition)
@@ -572,8 +572,8 @@ public class EnemyNpcControllerBase : MonoBehaviour
   public void StartDeath()
   {
     isDead = true;
-    // The agent can already be disabled (for example by FastForwardDeath), so isStopped is only set while
-    // it is enabled.
+    // The agent can already be disabled (for example by FastForwardDeath), so isStopped is only set
+    // while it is enabled.
     if (agent.enabled)
       agent.isStopped = true;
     // The agent stays enabled briefly while the death animation starts, then FinishDeath disables

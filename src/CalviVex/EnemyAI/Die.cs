@@ -3,8 +3,8 @@ using UnityEngine;
 namespace CalviVex.EnemyAI
 {
     /// <summary>
-    /// Starts the death, registers the body as food with the room manager, and moves it to layer
-    /// 15, then settles into food.
+    /// Starts the death, registers the body as food with the room manager, and moves it to the
+    /// Food layer, then settles into food.
     /// </summary>
     public class Die : State
     {
@@ -24,7 +24,7 @@ namespace CalviVex.EnemyAI
         {
             NPC.StartDeath();
             RSM.ZombieToFood(NPC.gameObject);
-            NPC.gameObject.layer = 15;
+            NPC.gameObject.layer = RoomConstants.foodLayer;
         }
 
         public override State UpdateState()

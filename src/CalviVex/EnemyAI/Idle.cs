@@ -28,8 +28,8 @@ namespace CalviVex.EnemyAI
 
         public override State UpdateState()
         {
-            // Health at or below zero calls FastForwardDeath before switching to die, so an enemy killed
-            // while idle still goes through that call.
+            // Health at or below zero calls FastForwardDeath before switching to die, so an enemy
+            // killed while idle still goes through that call.
             if (NPC.GetHealth() <= 0)
             {
                 NPC.FastForwardDeath();

@@ -18,7 +18,6 @@ namespace CalviVex.EnemyAI
         State chase;
         State chaseFood;
         State die;
-        float rand;
 
         RoomManager RSM;
         List<Room> rooms;
