@@ -79,9 +79,9 @@ public class BreakableProp : MonoBehaviour
         // The curve maps a uniform 0..1 roll to a fraction of the list. With 4 pickups, a curve
         // value of 0.6 gives 2.4, which floors to index 2. A value of 1 gives 4, which clamps to
         // 3. Negative values clamp to 0.
-        float r = dropRate.Evaluate(Random.value) * pickups.Count;                                   // gives random number between 0 and number of pickups
+        float roll = dropRate.Evaluate(Random.value) * pickups.Count;                                   // gives random number between 0 and number of pickups
 
-        return Mathf.FloorToInt(Mathf.Min(Mathf.Max(0, r), pickups.Count - 1));                         //clamps the number between 0 and the last pickup index
+        return Mathf.FloorToInt(Mathf.Min(Mathf.Max(0, roll), pickups.Count - 1));                         //clamps the number between 0 and the last pickup index
     }
 
     private GameObject selectPickup()                                                                       //Selects pickup object

@@ -71,9 +71,9 @@ public class BreakableProp2 : MonoBehaviour
     {
         // The curve maps a uniform roll to a fraction of the list; with 4 pickups, a value of 0.6
         // gives 2.4, then index 2.
-        float val = pickups.Count * dropRate.Evaluate(UnityEngine.Random.value);
+        float roll = pickups.Count * dropRate.Evaluate(UnityEngine.Random.value);
         // Clamped to 0 through Count-1, so curve values outside 0 to 1 stay in range.
-        return Mathf.FloorToInt(Mathf.Min(Mathf.Max(0, val), pickups.Count - 1));
+        return Mathf.FloorToInt(Mathf.Min(Mathf.Max(0, roll), pickups.Count - 1));
     }
 
     /// <summary>
