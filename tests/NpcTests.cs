@@ -107,6 +107,9 @@ public class NpcTests
         NewGame();
         var human = Find<FriendlyNpcController>("Human2");
         Assert.IsType<Friendly.Wander>(human.currentState);
+        // Put back at its spawn in the first room, wherever it wandered: it flees to the second
+        // room, and the zombie moved there sends it back to the first, away from both zombies.
+        human.transform.position = new Vector3(6, 0, -6);
         var zombie = Find<Transform>("Zombie1");
         zombie.position = human.transform.position + new Vector3(3, 0, 0);
         Frames(3);
